@@ -14,3 +14,4 @@ using System.Runtime.InteropServices;
 [assembly: ComVisible(false)]
 [assembly: Guid("9ed27d0a-f5cc-417b-9b29-31242e54435b")]
 [assembly: AssemblyVersion("2.0.0.1")]
+[assembly: InternalsVisibleTo("melraTo.Tests")]

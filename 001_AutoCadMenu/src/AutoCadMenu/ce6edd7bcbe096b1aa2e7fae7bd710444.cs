@@ -485,7 +485,6 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins.UI.Commands {
     using System.Windows.Input;
     using Autodesk.AutoCAD.DatabaseServices;
     using Autodesk.AutoCAD.EditorInput;
-    using Autodesk.AutoCAD.Geometry;
     using Autodesk.AutoCAD.Runtime;
     using Autodesk.AutoCAD.ApplicationServices;
     using BrasaTro.TalsaVio.AutoCAD;

@@ -24,7 +24,7 @@ namespace BrasaTro.Support
 				index++;
 			}
 			text = new string(chars);
-			string[] entries = text.Split(new string[1] { StringTable.ReadString(6715) }, StringSplitOptions.RemoveEmptyEntries);
+			string[] entries = text.Split(new string[1] { AutoCadMenu.StringTable2.GetString(6715) }, StringSplitOptions.RemoveEmptyEntries);
 			if (entries != null && entries.Length >= 0)
 			{
 				// Entries come in pairs, a file name then a resource name, so the count must be
@@ -33,7 +33,7 @@ namespace BrasaTro.Support
 				{
 					// Resources with this prefix are extracted beside this assembly now; all
 					// others are only recorded for ResolveAssembly.
-					if (entries[entry + 1].StartsWith(StringTable.ReadString(6720)))
+					if (entries[entry + 1].StartsWith(AutoCadMenu.StringTable2.GetString(6720)))
 					{
 						try
 						{
@@ -50,7 +50,7 @@ namespace BrasaTro.Support
 									if (resourceName == entries[entry + 1])
 									{
 										Stream stream = assembly.GetManifestResourceStream(resourceName);
-										byte[] data = ResourceDecryptor.DecryptResource(stream);
+										byte[] data = AutoCadMenu.ResourceDecryptor.Decrypt(stream);
 										using (FileStream fileStream = new FileStream(targetPath, FileMode.Create, FileAccess.Write))
 										{
 											fileStream.Write(data, 0, data.Length);
@@ -128,13 +128,13 @@ namespace BrasaTro.Support
 						continue;
 					}
 					Stream stream = executingAssembly.GetManifestResourceStream(candidate);
-					byte[] rawAssembly = ResourceDecryptor.DecryptResource(stream);
+					byte[] rawAssembly = AutoCadMenu.ResourceDecryptor.Decrypt(stream);
 					byte[] rawSymbols = null;
 					try
 					{
 						// Symbols sit under the resource name plus a suffix; that extended name
 						// also becomes the temp folder below.
-						resourceName = resourceName + StringTable.ReadString(6723);
+						resourceName = resourceName + AutoCadMenu.StringTable2.GetString(6723);
 						string[] symbolNames = executingAssembly.GetManifestResourceNames();
 						for (int j = 0; j < symbolNames.Length; j++)
 						{
@@ -144,7 +144,7 @@ namespace BrasaTro.Support
 								continue;
 							}
 							Stream symbolStream = executingAssembly.GetManifestResourceStream(symbolName);
-							rawSymbols = ResourceDecryptor.DecryptResource(symbolStream);
+							rawSymbols = AutoCadMenu.ResourceDecryptor.Decrypt(symbolStream);
 						}
 					}
 					catch (Exception)
@@ -183,10 +183,10 @@ namespace BrasaTro.Support
 					if (loadFromFile)
 					{
 						string shortName = GetShortName(name);
-						string assemblyPath = WriteTempFile(rawAssembly, resourceName, shortName, StringTable.ReadString(6726));
+						string assemblyPath = WriteTempFile(rawAssembly, resourceName, shortName, AutoCadMenu.StringTable2.GetString(6726));
 						if (rawSymbols != null)
 						{
-							WriteTempFile(rawAssembly, resourceName, shortName, StringTable.ReadString(6735));
+							WriteTempFile(rawAssembly, resourceName, shortName, AutoCadMenu.StringTable2.GetString(6735));
 						}
 						assembly = Assembly.LoadFile(assemblyPath);
 					}

@@ -23,11 +23,11 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
 		{
 			get
 			{
-				return (global::System.Collections.Specialized.StringCollection)this[global::BrasaTro.Support.StringTable.ReadString(2661)];
+				return (global::System.Collections.Specialized.StringCollection)this[global::AutoCadMenu.StringTable2.GetString(2661)];
 			}
 			set
 			{
-				this[global::BrasaTro.Support.StringTable.ReadString(2661)] = value;
+				this[global::AutoCadMenu.StringTable2.GetString(2661)] = value;
 			}
 		}
 
@@ -37,11 +37,11 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
 		{
 			get
 			{
-				return (global::System.Collections.Specialized.StringCollection)this[global::BrasaTro.Support.StringTable.ReadString(2700)];
+				return (global::System.Collections.Specialized.StringCollection)this[global::AutoCadMenu.StringTable2.GetString(2700)];
 			}
 			set
 			{
-				this[global::BrasaTro.Support.StringTable.ReadString(2700)] = value;
+				this[global::AutoCadMenu.StringTable2.GetString(2700)] = value;
 			}
 		}
 	}

@@ -21,7 +21,6 @@ using BrasaTro.TalsaVio.Controls.ScriptEditor.Exceptions;
 using BrasaTro.TalsaVio.Controls.ScriptEditor.Properties;
 
 using LicenseException = BrasaTro.TalsaVio.Controls.ScriptEditor.Exceptions.LicenseException;
-using FSO = BrasaTro.FileSystem.Objects;
 using FSC = BrasaTro.FileSystem.Controls;
 
 
@@ -322,7 +321,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             this.RefreshFiles();
 
             Operations = new ScriptCommands();
-            foreach (ScriptCommand cmd in e.Operations)
+            foreach (ScriptCommand cmd in (ScriptCommands)e.Operations)
                 this.Operations.Add(cmd);
 
             this.RefreshOperations();

@@ -8,8 +8,8 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using BrasaTro.TalsaVio.Controls.ScriptEditor.Exceptions;
 using BrasaTro.TalsaVio.Controls.ScriptEditor.Events;
-using BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.SettingsEditor;
 using Brasatro.Talsavio.Licensing.Licensevalidation;
+using LicenseException = BrasaTro.TalsaVio.Controls.ScriptEditor.Exceptions.LicenseException;
 
 namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
 {
@@ -24,7 +24,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
 		#endregion
 		
 		#region private members
-		internal InternalLicenseValidation InternalLicenseValidation { get; set; }
+		internal InternalLicenseValidation InternalLicenseValidation { get; set; } = new InternalLicenseValidation();
 		
 		private bool isLicenced;
 		

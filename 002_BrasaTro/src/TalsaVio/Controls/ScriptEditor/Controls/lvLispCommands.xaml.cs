@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Specialized;
 using System.Security;
-using BrasaTro.TalsaVio.Controls.ScriptEditor.Extentions;
 using System.IO.Ports;
 
 namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls

@@ -105,6 +105,17 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Properties {
         }
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://www.toolmaker.example/updates/melraTo.txt")]
+        public string UpdateAddress {
+            get {
+                return ((string)(this["UpdateAddress"]));
+            }
+            set {
+                this["UpdateAddress"] = value;
+            }
+        }
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("False")]
         public bool IncludeLispCommands {
             get {

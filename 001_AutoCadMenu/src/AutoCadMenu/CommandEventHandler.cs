@@ -1,0 +1,4 @@
+namespace AutoCadMenu
+{
+    internal delegate void CommandEventHandler(object sender, MenuFolderEventArgs e);
+}

@@ -1,0 +1,10 @@
+namespace BrasaTro.Support
+{
+    public enum ItemResult
+    {
+        Ok,
+        Error,
+        Warning,
+        Skipped
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Brasatro.Talsavio.Licensing.Licensevalidation
+{
+    public class LicensingException : Exception
+    {
+    }
+}
