@@ -27,7 +27,7 @@ namespace System.Windows.Controls
             AddHandler(Primitives.TextBoxBase.TextChangedEvent, new TextChangedEventHandler(OnEditTextChanged));
         }
 
-        public new event RoutedEventHandler TextChanged;
+        public event RoutedEventHandler TextChanged;
 
         public event PopulatingEventHandler Populating;
 

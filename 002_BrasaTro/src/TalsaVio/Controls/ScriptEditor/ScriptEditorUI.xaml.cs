@@ -1696,6 +1696,16 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
 
             scriptCommandListBox1.OnCommandTypeSelectionChanged +=
                 new ScriptCommandsListBoxRoutedEventHandler(scriptCommandListBox1_OnCommandTypeSelectionChanged);
+            scriptCommandListBox1.OnSaveOnCloseChecked += scriptCommandListBox1_OnSaveOnCloseChecked;
+            scriptCommandListBox1.OnSaveOnCloseUnchecked += scriptCommandListBox1_OnSaveOnCloseUnchecked;
+            scriptCommandListBox1.OnExitOnFinishChecked += scriptCommandListBox1_OnExitOnFinishChecked;
+            scriptCommandListBox1.OnExitOnFinishUnchecked += scriptCommandListBox1_OnExitOnFinishUnchecked;
+            scriptCommandListBox1.OnCommandAdded += scriptCommandListBox1_OnCommandAdded;
+            scriptCommandListBox1.OnCommandEdited += scriptCommandListBox1_OnCommandEdited;
+            scriptCommandListBox1.OnCommandRemoved += scriptCommandListBox1_OnCommandRemoved;
+            scriptCommandListBox1.OnCommandsCleared += scriptCommandListBox1_OnCommandsCleared;
+            scriptCommandListBox1.OnCommandAutoCompleteRemoved += scriptCommandListBox1_OnCommandAutoCompleteRemoved;
+            scriptCommandListBox1.OnControlUnloaded += scriptCommandListBox1_OnControlUnloaded;
 
             // The script's save-current-drawing option starts from the list box's SaveOnClose
             // state.

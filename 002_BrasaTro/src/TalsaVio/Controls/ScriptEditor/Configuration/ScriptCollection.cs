@@ -429,16 +429,19 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
             ScriptCollectionEventArgs evtArgs;
             // A null result from the serializer leaves this instance unchanged and raises no
             // event.
-            if ((ScriptCollection)XMLSerializer.Open(sFileName) == null)
+            ScriptCollection loaded = (ScriptCollection)XMLSerializer.Open(sFileName);
+            if (loaded == null)
             {
                 return;
             }
             evtArgs = new ScriptCollectionEventArgs();
 
-            FileList.Clear();
+            FileList = loaded.FileList;
+            Commands = loaded.Commands;
             if (OnScriptCollectionLoaded != null)
             {
                 evtArgs.DataObject = this;
+                evtArgs.Operations = Commands;
                 evtArgs.ItemIndex = 0;
                 OnScriptCollectionLoaded(this, evtArgs);
             }
