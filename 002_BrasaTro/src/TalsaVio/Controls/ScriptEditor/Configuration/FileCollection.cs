@@ -123,7 +123,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
 				   !(_NewObject == null) &&
 				   (List.IndexOf(_NewObject) <= 0))
 				{
-					if (this[_NewObject.Name] == null)
+					if (this[_NewObject.FileName] == null)
 					List.Add(_NewObject);
 					
 					// The added event is raised even when an entry with this file name already
