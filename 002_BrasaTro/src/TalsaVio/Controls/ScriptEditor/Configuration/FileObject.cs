@@ -86,6 +86,10 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
       {
         return path;
       }
+      set
+      {
+        path = value;
+      }
     }
     public string Name
     {
