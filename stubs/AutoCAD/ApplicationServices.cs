@@ -1,6 +1,7 @@
 // Stand-in for AutoCAD's ApplicationServices (the host program is not rebuilt here): one drawing,
-// system variables in a dictionary, the Idle, DocumentActivated and SystemVariableChanged events
-// that a host raises, and the partial-menu calls, which only keep and report what is loaded.
+// system variables in a dictionary, the Idle and SystemVariableChanged events that the host
+// example raises, the DocumentActivated event the plug-in subscribes to, and the partial-menu
+// calls, which only keep and report what is loaded.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -86,12 +87,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class DocumentCollectionEventArgs : EventArgs
     {
-        public DocumentCollectionEventArgs(Document document)
-        {
-            Document = document;
-        }
-
-        public Document Document { get; private set; }
     }
 
     public static class Application
@@ -106,12 +101,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static object GetSystemVariable(string name)
         {
             return Core.Application.GetSystemVariable(name);
-        }
-
-        /// <summary>The partial menus loaded so far, by file name.</summary>
-        public static IList<string> PartialMenus
-        {
-            get { return partialMenus.AsReadOnly(); }
         }
 
         public static bool LoadPartialMenu(string fileName)
@@ -142,12 +131,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Document MdiActiveDocument
         {
             get { return documents.Count == 0 ? null : documents[0]; }
-        }
-
-        /// <summary>Raised by the host when a drawing becomes the active one.</summary>
-        public void RaiseDocumentActivated()
-        {
-            DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(MdiActiveDocument));
         }
 
         public IEnumerator GetEnumerator()

@@ -119,7 +119,7 @@ namespace Autodesk.AutoCAD.Customization
 
         public string Name { get; set; }
 
-        public List<MacroGroup> MacroGroups { get; } = new List<MacroGroup>();
+        internal List<MacroGroup> MacroGroups { get; } = new List<MacroGroup>();
 
         public PopMenuCollection PopMenus { get; } = new PopMenuCollection();
 
@@ -135,7 +135,7 @@ namespace Autodesk.AutoCAD.Customization
 
     public class MenuMacroGroup
     {
-        public string Name { get; protected set; }
+        internal string Name { get; set; }
 
         public MenuMacroCollection MenuMacros { get; } = new MenuMacroCollection();
     }
@@ -153,7 +153,7 @@ namespace Autodesk.AutoCAD.Customization
         {
             if (MenuMacros.Any(m => m.ElementID == elementId))
                 throw new DuplicateContainerException("The macro group " + Name + " already holds " + elementId);
-            MenuMacro macro = new MenuMacro(name, label, elementId, command, type, smallImage, largeImage, helpString);
+            MenuMacro macro = new MenuMacro(elementId, command, largeImage);
             MenuMacros.Add(macro);
             return macro;
         }
@@ -165,33 +165,18 @@ namespace Autodesk.AutoCAD.Customization
 
     public class MenuMacro
     {
-        public MenuMacro(string name, string label, string elementId, string command, MacroType type, string smallImage, string largeImage, string helpString)
+        internal MenuMacro(string elementId, string command, string largeImage)
         {
-            Name = name;
-            Label = label;
             ElementID = elementId;
             Command = command;
-            Type = type;
-            SmallImage = smallImage;
             LargeImage = largeImage;
-            HelpString = helpString;
         }
 
-        public string Name { get; private set; }
-
-        public string Label { get; private set; }
-
-        public string ElementID { get; set; }
+        public string ElementID { get; private set; }
 
         public string Command { get; private set; }
 
-        public MacroType Type { get; private set; }
-
-        public string SmallImage { get; private set; }
-
         public string LargeImage { get; private set; }
-
-        public string HelpString { get; private set; }
     }
 
     public class PopMenuCollection : ItemCollection<PopMenu>
@@ -217,9 +202,9 @@ namespace Autodesk.AutoCAD.Customization
             parent.PopMenus.Add(this);
         }
 
-        public string Name { get; private set; }
+        internal string Name { get; private set; }
 
-        public StringCollection Aliases { get; private set; }
+        internal StringCollection Aliases { get; private set; }
 
         public string ElementID { get; set; }
 
@@ -230,11 +215,8 @@ namespace Autodesk.AutoCAD.Customization
     {
         protected PopMenuItemBase(PopMenu parent, int index)
         {
-            Parent = parent;
             parent.PopMenuItems.Place(this, index);
         }
-
-        public PopMenu Parent { get; private set; }
 
         public string ElementID { get; set; }
     }
@@ -244,20 +226,18 @@ namespace Autodesk.AutoCAD.Customization
         /// <summary>A separator at the end of the menu.</summary>
         public PopMenuItem(PopMenu parent) : base(parent, -1)
         {
-            IsSeparator = true;
         }
 
+        /// <summary>An item that runs the macro; index -1 puts it at the end.</summary>
         public PopMenuItem(MenuMacro macro, string name, PopMenu parent, int index) : base(parent, index)
         {
-            MacroID = macro == null ? null : macro.ElementID;
+            Macro = macro;
             Name = name;
         }
 
-        public string MacroID { get; private set; }
+        internal MenuMacro Macro { get; private set; }
 
-        public string Name { get; private set; }
-
-        public bool IsSeparator { get; private set; }
+        internal string Name { get; private set; }
     }
 
     public class PopMenuRef : PopMenuItemBase
@@ -299,15 +279,16 @@ namespace Autodesk.AutoCAD.Customization
             parent.Toolbars.Add(this);
         }
 
-        public string Name { get; private set; }
+        internal string Name { get; private set; }
 
-        public StringCollection Aliases { get; } = new StringCollection();
+        internal StringCollection Aliases { get; } = new StringCollection();
 
-        public ItemCollection<ToolbarButton> ToolbarItems { get; } = new ItemCollection<ToolbarButton>();
+        internal ItemCollection<ToolbarButton> ToolbarItems { get; } = new ItemCollection<ToolbarButton>();
     }
 
     public class ToolbarButton
     {
+        /// <summary>A button that runs the macro; index -1 puts it at the end.</summary>
         public ToolbarButton(string macroId, string name, Toolbar parent, int index)
         {
             MacroID = macroId;
@@ -315,28 +296,21 @@ namespace Autodesk.AutoCAD.Customization
             parent.ToolbarItems.Place(this, index);
         }
 
-        public string MacroID { get; private set; }
+        internal string MacroID { get; private set; }
 
-        public string Name { get; private set; }
+        internal string Name { get; private set; }
 
         public bool DrawSeparator { get; set; }
     }
 
     public class Workspace
     {
-        public Workspace(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
-
         public WSRibbonRoot WorkspaceRibbonRoot { get; } = new WSRibbonRoot();
     }
 
     public class WSRibbonRoot
     {
-        public List<WSRibbonTabSourceReference> TabReferences { get; } = new List<WSRibbonTabSourceReference>();
+        internal List<WSRibbonTabSourceReference> TabReferences { get; } = new List<WSRibbonTabSourceReference>();
 
         public WSRibbonTabSourceReference FindTabReference(string elementId, string alias)
         {
@@ -346,17 +320,17 @@ namespace Autodesk.AutoCAD.Customization
 
     public class WSRibbonTabSourceReference
     {
-        public WSRibbonTabSourceReference(RibbonTabSource tabSource)
+        internal WSRibbonTabSourceReference(RibbonTabSource tabSource)
         {
             TabSource = tabSource;
         }
 
-        public RibbonTabSource TabSource { get; private set; }
+        internal RibbonTabSource TabSource { get; private set; }
     }
 
     public class RibbonRoot
     {
-        public List<RibbonTabSource> RibbonTabSources { get; } = new List<RibbonTabSource>();
+        internal List<RibbonTabSource> RibbonTabSources { get; } = new List<RibbonTabSource>();
 
         public RibbonTabSource FindTabWithAlias(string alias)
         {
@@ -366,14 +340,8 @@ namespace Autodesk.AutoCAD.Customization
 
     public class RibbonTabSource
     {
-        public RibbonTabSource(string elementId, string alias)
-        {
-            ElementID = elementId;
-            Alias = alias;
-        }
+        internal string ElementID { get; set; }
 
-        public string ElementID { get; private set; }
-
-        public string Alias { get; private set; }
+        internal string Alias { get; set; }
     }
 }

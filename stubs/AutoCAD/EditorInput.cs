@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace Autodesk.AutoCAD.EditorInput
 {
-    public enum PromptStatus { OK, None, Cancel }
-
     public class Editor
     {
         public void WriteMessage(string message)
@@ -33,22 +31,22 @@ namespace Autodesk.AutoCAD.EditorInput
 
                 string answer = Console.ReadLine();
                 if (answer == null)
-                    return new PromptResult(PromptStatus.Cancel, null);
+                    return new PromptResult(null);
                 answer = answer.Trim();
                 if (answer.Length == 0)
                 {
                     if (!string.IsNullOrEmpty(options.Keywords.Default))
-                        return new PromptResult(PromptStatus.OK, options.Keywords.Default);
+                        return new PromptResult(options.Keywords.Default);
                     if (options.AllowNone)
-                        return new PromptResult(PromptStatus.None, "");
+                        return new PromptResult("");
                     continue;
                 }
                 List<string> matches = options.Keywords.Where(k => k.StartsWith(answer, StringComparison.OrdinalIgnoreCase)).ToList();
                 string exact = matches.FirstOrDefault(k => string.Equals(k, answer, StringComparison.OrdinalIgnoreCase));
                 if (exact != null)
-                    return new PromptResult(PromptStatus.OK, exact);
+                    return new PromptResult(exact);
                 if (matches.Count == 1)
-                    return new PromptResult(PromptStatus.OK, matches[0]);
+                    return new PromptResult(matches[0]);
                 Console.Write(matches.Count == 0 ? "Invalid option keyword." : "Ambiguous response, please clarify...");
             }
         }
@@ -77,13 +75,10 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class PromptResult
     {
-        public PromptResult(PromptStatus status, string stringResult)
+        public PromptResult(string stringResult)
         {
-            Status = status;
             StringResult = stringResult;
         }
-
-        public PromptStatus Status { get; private set; }
 
         public string StringResult { get; private set; }
     }

@@ -98,7 +98,6 @@ namespace Autodesk.Windows
 
     public class RibbonToggleButton : RibbonButton
     {
-        public bool IsChecked { get; set; }
     }
 
     public class RibbonToolTip

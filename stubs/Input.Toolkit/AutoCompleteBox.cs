@@ -8,14 +8,6 @@ namespace System.Windows.Controls
 
     public class PopulatingEventArgs : RoutedEventArgs
     {
-        public PopulatingEventArgs(string parameter)
-        {
-            Parameter = parameter;
-        }
-
-        public string Parameter { get; private set; }
-
-        public bool Cancel { get; set; }
     }
 
     public class AutoCompleteBox : ComboBox
@@ -39,8 +31,7 @@ namespace System.Windows.Controls
         private void OnEditTextChanged(object sender, TextChangedEventArgs e)
         {
             TextChanged?.Invoke(this, e);
-            PopulatingEventArgs populating = new PopulatingEventArgs(Text);
-            Populating?.Invoke(this, populating);
+            Populating?.Invoke(this, new PopulatingEventArgs());
         }
     }
 }
