@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Windows;
@@ -17,6 +16,16 @@ namespace Brasatro.Talsavio.Licensing.AutoCAD.melraTo
 
         private static LicenseServerClient _server;
         private static string _licenseKey;
+
+        private static LicenseServerClient Server
+        {
+            get
+            {
+                if (_server == null)
+                    _server = new LicenseServerClient();
+                return _server;
+            }
+        }
 
         public static Assembly HostAssembly
         {
@@ -81,10 +90,8 @@ namespace Brasatro.Talsavio.Licensing.AutoCAD.melraTo
         /// </summary>
         public static bool Load()
         {
-            if (_server == null)
-                _server = new LicenseServerClient();
             string message;
-            IsLicenseValid = _licenseKey != null && _server.Validate(ProductName, _licenseKey, out message);
+            IsLicenseValid = _licenseKey != null && Server.Validate(ProductName, _licenseKey, out message);
             return IsLicenseValid;
         }
 
@@ -93,9 +100,7 @@ namespace Brasatro.Talsavio.Licensing.AutoCAD.melraTo
         /// </summary>
         internal static bool Register(string licenseKey, out string message)
         {
-            if (_server == null)
-                _server = new LicenseServerClient();
-            if (!_server.Validate(ProductName, licenseKey, out message))
+            if (!Server.Validate(ProductName, licenseKey, out message))
                 return false;
             _licenseKey = licenseKey;
             IsLicenseValid = true;
