@@ -38,8 +38,6 @@ namespace Autodesk.AutoCAD.Customization
 
     public class CustomizationSection
     {
-        private readonly List<CustomizationSection> partials = new List<CustomizationSection>();
-
         public CustomizationSection()
         {
             MenuGroup = new MenuGroup(this);
@@ -62,9 +60,10 @@ namespace Autodesk.AutoCAD.Customization
 
         public bool IsModified { get; internal set; }
 
+        /// <summary>A section here loads no partial menus, so it lists and finds none.</summary>
         public string[] PartialCuiFiles
         {
-            get { return partials.Select(p => p.CUIFileName).ToArray(); }
+            get { return new string[0]; }
         }
 
         public bool Save()
@@ -80,13 +79,12 @@ namespace Autodesk.AutoCAD.Customization
 
         public CustomizationSection getPartialCUI(string menuGroupName)
         {
-            return partials.FirstOrDefault(p => p.MenuGroup.Name == menuGroupName);
+            return null;
         }
 
         public bool RemovePartialMenu(string fileName, string menuGroupName)
         {
-            IsModified = true;
-            return partials.RemoveAll(p => p.CUIFileName == fileName && p.MenuGroup.Name == menuGroupName) > 0;
+            return false;
         }
 
         public ICollection MergeOrAddTabToWorkspace(Workspace workspace, RibbonTabSource tabSource)
