@@ -84,7 +84,7 @@ namespace melraTo.Tests
                 // The command then opens the download page in a browser, which this machine may lack.
                 Record.Exception(() => commands.CheckUpdate());
                 Assert.Contains("[Update Check] Your version", console.Text);
-                Assert.Contains("is older than current version", console.Text);
+                Assert.Contains("is older than current version 3.0.0.0", console.Text);
                 Assert.DoesNotContain("up-to-date", console.Text);
             }
         }

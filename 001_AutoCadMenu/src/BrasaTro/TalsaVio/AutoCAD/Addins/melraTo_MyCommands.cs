@@ -392,7 +392,7 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
             UpdateNotify.CheckForUpdate(false, InitializeLicense.HostAssembly);
             if (UpdateNotify.UpdateAvailable)
             {
-                Msg = "Your version" + " {0} ({2}) " + "is older than current version {1}" + System.Environment.NewLine + @"The download page will now open" + System.Environment.NewLine + "Please update your application.";
+                Msg = "Your version" + " {0} ({2}) " + "is older than current version {3}" + System.Environment.NewLine + @"The download page will now open" + System.Environment.NewLine + "Please update your application.";
                 melraTo_MyPlugin.ShowInfoCenterBalloon("Update Check", String.Format(Msg, InitializeLicense.HostAssembly.GetName(), @"Toolmaker Labs", InitializeLicense.HostAssembly.GetName().Version.ToString(), UpdateNotify.CurrentVersion.ToString()), new Uri(@"http://www.toolmaker.example/?page_id=140"));
                 // Opens the download page in the default browser. The return skips the up-to-date
                 // message.
