@@ -133,8 +133,7 @@ namespace Polenter.Serialization
         private static PropertyInfo[] Properties(Type type)
         {
             return type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .Where(p => p.CanRead && p.CanWrite && p.GetGetMethod() != null && p.GetSetMethod() != null
-                    && p.GetIndexParameters().Length == 0)
+                .Where(p => p.GetGetMethod() != null && p.GetSetMethod() != null && p.GetIndexParameters().Length == 0)
                 .ToArray();
         }
 
