@@ -137,10 +137,11 @@ namespace AutoCadMenu
             // Get drawing database from AutoCAD
             ActiveDocument = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database db = ActiveDocument.Database;
-            _mainCuiFile = Application.GetSystemVariable("ACADPREFIX").ToString() + MainCuiFileSuffix;
+            // ACADPREFIX lists the support folders separated by semicolons; the first one is used.
+            _mainCuiFile = Application.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0] + MainCuiFileSuffix;
             _mainCustomizationSection = new Autodesk.AutoCAD.Customization.CustomizationSection(_mainCuiFile, false);
             // Create a customization file pointing to an already-loaded DWG CUI
-            MenuFileDirectory = System.IO.Path.GetDirectoryName(Application.GetSystemVariable("ACADPREFIX").ToString());
+            MenuFileDirectory = System.IO.Path.GetDirectoryName(Application.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0]);
             MenuFile = "TaldarenSolrolia.cui";
             // An existing file is loaded so macros, menus and toolbars from an earlier install are
             // reused; otherwise the section only exists in memory until Save writes it to this
@@ -167,9 +168,9 @@ namespace AutoCadMenu
                 // create the partial customization section.
                 if (_mainCustomizationSection == null)
                 {
-                    _mainCuiFile = Application.GetSystemVariable("ACADPREFIX").ToString() + MainCuiFileSuffix;
+                    _mainCuiFile = Application.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0] + MainCuiFileSuffix;
                     _mainCustomizationSection = new Autodesk.AutoCAD.Customization.CustomizationSection(_mainCuiFile, false);
-                    MenuFileDirectory = System.IO.Path.GetDirectoryName(Application.GetSystemVariable("ACADPREFIX").ToString());
+                    MenuFileDirectory = System.IO.Path.GetDirectoryName(Application.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0]);
                     MenuFile = "TaldarenSolrolia.cui";
                 }
                 return File.Exists(MenuFileDirectory + @"\" + MenuFile);
@@ -203,23 +204,24 @@ namespace AutoCadMenu
                     MenuSetup.CreateMacros(_customizationSection.MenuGroup);
                 }
                 MenuSetup.DoNothing();
-                // The handler is attached on every call, and each attached handler saves the
-                // section again whenever MenuSetup raises Changed.
+                // Detached first, so repeated calls leave one handler that saves the section
+                // whenever MenuSetup raises Changed.
+                MenuSetup.Changed -= new CommandEventHandler(Save);
                 MenuSetup.Changed += new CommandEventHandler(Save);
 
                 if (_customizationSection.MenuGroup.PopMenus.FindPopWithAlias(MenuPopMenuAlias) == null)
                 {
                     CreatePopMenu();
                 }
-                if (_customizationSection.MenuGroup.Toolbars.FindToolbarWithAlias(MenuToolBarAlias) == null)
+                // A toolbar the file already holds is fetched; a missing one is created.
+                _menuToolBar = _customizationSection.MenuGroup.Toolbars.FindToolbarWithAlias(MenuToolBarAlias);
+                if (_menuToolBar == null)
                 {
                     ActiveDocument.Editor.WriteMessage("m3" + System.Environment.NewLine);
-                    // The toolbar fields are only assigned here when the toolbar is new; if the
-                    // file already holds it, InitializeToolbars receives whatever value the field
-                    // had before.
                     _menuToolBar = new Autodesk.AutoCAD.Customization.Toolbar(MenuToolBarAlias, _customizationSection.MenuGroup);
                 }
-                if (_customizationSection.MenuGroup.Toolbars.FindToolbarWithAlias(MenuSecondToolBarAlias) == null)
+                _secondToolBar = _customizationSection.MenuGroup.Toolbars.FindToolbarWithAlias(MenuSecondToolBarAlias);
+                if (_secondToolBar == null)
                 {
                     ActiveDocument.Editor.WriteMessage(StringTable2.GetString(5456) + System.Environment.NewLine);
                     _secondToolBar = new Autodesk.AutoCAD.Customization.Toolbar(MenuSecondToolBarAlias, _customizationSection.MenuGroup);
@@ -248,8 +250,8 @@ namespace AutoCadMenu
             try
             {
                 ActiveDocument.Editor.WriteMessage("m pop 0" + System.Environment.NewLine);
-                // A new pop menu is built only when no pop menu with the alias exists; otherwise
-                // the existing one is fetched.
+                // A new pop menu, which its constructor adds to the menu group, is built only when
+                // no pop menu with the alias exists; otherwise the existing one is fetched.
                 if (!PopMenuLoaded)
                 {
                     StringCollection popCol = new System.Collections.Specialized.StringCollection();
@@ -260,7 +262,6 @@ namespace AutoCadMenu
                 {
                     popMenu = _customizationSection.getPopMenu(MenuPopMenuAlias);
                 }
-                _customizationSection.MenuGroup.PopMenus.Add(popMenu);
                 if (!PopMenuReferenceExists)
                 {
                     subItemCol = new System.Collections.Specialized.StringCollection();
@@ -279,11 +280,11 @@ namespace AutoCadMenu
                     new Autodesk.AutoCAD.Customization.PopMenuItem(MenuSetup.HelpMacro, "Hilfe", subPopMenu, -1);
                     new Autodesk.AutoCAD.Customization.PopMenuItem(MenuSetup.AboutMacro, "Über BrasaTro", subPopMenu, -1);
 
+                    // The constructor inserts the reference into popMenu.
                     Autodesk.AutoCAD.Customization.PopMenuRef popMenuRef = new Autodesk.AutoCAD.Customization.PopMenuRef(subPopMenu, popMenu, -1);
                     // RemovePopMenuItems finds this reference by ElementID, while
                     // PopMenuReferenceExists compares MenuReference against the same alias.
                     popMenuRef.ElementID = MenuSubPopMenuAlias;
-                    popMenu.PopMenuItems.Add(popMenuRef);
                 }
                 return true;
             }
@@ -330,7 +331,8 @@ namespace AutoCadMenu
             try
             {
                 ActiveDocument.Editor.WriteMessage("M unload 0" + System.Environment.NewLine);
-                _menuToolBar = _customizationSection.MenuGroup.Toolbars.FindToolbarWithName(MenuToolBarName);
+                // InstallMenu creates the toolbar under its alias, so it is looked up by that.
+                _menuToolBar = _customizationSection.MenuGroup.Toolbars.FindToolbarWithAlias(MenuToolBarAlias);
                 try
                 {
                     WSRibbonRoot nullRibbon = new WSRibbonRoot();
