@@ -10,7 +10,7 @@ namespace melraTo.Tests
     public class MenuTests
     {
         [Fact]
-        public void MacrosAreCreatedOnceAndTheEditorsOnesRemoved()
+        public void MacrosAreCreatedOnceAndAllRemoved()
         {
             using (TempFolder folder = new TempFolder())
             {
@@ -30,7 +30,8 @@ namespace melraTo.Tests
 
                 MenuSetup.RemoveMacros(group);
                 Assert.True(MenuSetup.ContentsChanged);
-                Assert.Equal(new[] { "TALDAREN_REG", "TALDAREN_CKUPD" }, macros.MenuMacros.Select(m => m.ElementID));
+                Assert.Empty(macros.MenuMacros);
+                Assert.False(MenuSetup.HasMenuMacros(group));
             }
         }
     }

@@ -84,6 +84,8 @@ namespace AutoCadMenu
                 MacroList.MenuMacros.Remove(HelpMacro);
                 MacroList.MenuMacros.Remove(ManageMacro);
                 MacroList.MenuMacros.Remove(ManageProjectsMacro);
+                MacroList.MenuMacros.Remove(RegistrationMacro);
+                MacroList.MenuMacros.Remove(CheckForUpdatesMacro);
 
                 ContentsChanged = true;
             }
@@ -183,7 +185,7 @@ namespace AutoCadMenu
                 BitmapFiles.Add(path + "CMSA_16_HELP.bmp");
                 BitmapFiles.Add(path + "CMSA_32_HELP.bmp");
                 BitmapFiles.Add(path + "CMSA_16_REG.bmp");
-                BitmapFiles.Add(path + "CMSA_16_REG.bmp");
+                BitmapFiles.Add(path + "CMSA_32_REG.bmp");
                 BitmapFiles.Add(path + "ScriptEdit.bmp");
                 BitmapFiles.Add(path + "ScriptEditLarge.bmp");
             }
