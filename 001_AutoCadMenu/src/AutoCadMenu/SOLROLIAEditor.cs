@@ -272,6 +272,7 @@ namespace AutoCadMenu
 				// BitmapImage may still read from StreamSource after EndInit.
 				stream = new MemoryStream();
 				bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+				stream.Position = 0;
 				BitmapImage result = new BitmapImage();
 				result.BeginInit();
 				result.StreamSource = stream;

@@ -51,7 +51,7 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins.Help
 
         public static void ShowHelpTableOfContents()
         {
-            System.Windows.Forms.Help.ShowHelp(null, @"\Help\AcFloaterHelp.chm",
+            System.Windows.Forms.Help.ShowHelp(null, melraTo_MyPlugin.AssemblyLocation + @"\Help\AcFloaterHelp.chm",
                 System.Windows.Forms.HelpNavigator.TableOfContents);
         }
 
@@ -78,7 +78,7 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins.Help
                 Replace("search", "_Window") +
                 (helpTopic.IndexOf("events") == -1 ? "events" : "");
 
-            System.Windows.Forms.Help.ShowHelp(null, @"\Help\AcFloaterHelp.chm",
+            System.Windows.Forms.Help.ShowHelp(null, melraTo_MyPlugin.AssemblyLocation + @"\Help\AcFloaterHelp.chm",
                 System.Windows.Forms.HelpNavigator.Topic, helpTopic);
         }
     }
