@@ -105,6 +105,7 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
                 try
                 {
                     WebResponse oResponse = oWebRequest.GetResponse();
+                    oResponse.Close();
                     oResult = true;
                 }
                 catch (WebException)
@@ -298,11 +299,10 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
                     // Stored so the run command can offer it later as the last script.
                     RunGeneratedScript_CommandString = "_script " + cWindow.ScriptFile + ";";
                     Autodesk.AutoCAD.ApplicationServices.Document oActiveDrawing = oDoc;
-                    // The verbatim @"\r" is the two characters backslash and r, not a carriage
-                    // return; each one becomes a real character 13 before sending. With activate
-                    // true, wrapUpInactiveDoc false and echo true, the command runs in this
-                    // document and shows on the command line.
-                    oActiveDrawing.SendStringToExecute(RunGeneratedScript_CommandString.Replace(@"\r", System.Convert.ToString((char)13)), true, false, true);
+                    // The path is sent as it is, so a folder starting with "r" stays intact. With
+                    // activate true, wrapUpInactiveDoc false and echo true, the command runs in
+                    // this document and shows on the command line.
+                    oActiveDrawing.SendStringToExecute(RunGeneratedScript_CommandString, true, false, true);
                 }
                 else
                 {
@@ -488,10 +488,10 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
 
                 try
                 {
-                    // The same backslash-r to carriage return swap as in the editor command. If
-                    // the file dialog was cancelled, this resends the previously stored command,
-                    // or an empty string when none was stored.
-                    oDoc.SendStringToExecute(RunGeneratedScript_CommandString.Replace(@"\r", System.Convert.ToString((char)13)), true, false, true);
+                    // Sent as it is, as in the editor command. If the file dialog was cancelled,
+                    // this resends the previously stored command, or an empty string when none
+                    // was stored.
+                    oDoc.SendStringToExecute(RunGeneratedScript_CommandString, true, false, true);
                 }
                 catch{ }
             }
