@@ -32,6 +32,7 @@ namespace AutoCadMenu
                     RegistryKey rk = Registry.CurrentUser.OpenSubKey(AutoCadRegistryRoot, false);
 
                     sc.AddRange(rk.GetSubKeyNames());
+                    rk.Close();
 
                     return sc;
                 }
@@ -54,15 +55,19 @@ namespace AutoCadMenu
                         RegistryKey rk = Registry.CurrentUser.OpenSubKey(AutoCadRegistryRoot + versionKey, false);
 
                         sc.AddRange(rk.GetSubKeyNames());
+                        rk.Close();
 
                         foreach (string key in sc)
                         {
                             // Returns on the first enabled profile of any installed version. A
                             // missing flag value converts to false; a missing profile key throws
                             // and is rethrown.
-                            if (Convert.ToBoolean(Registry.CurrentUser.OpenSubKey(AutoCadRegistryRoot + versionKey + StringTable2.GetString(789) + key, false).GetValue(StringTable2.GetString(6839))))
+                            using (RegistryKey profileKey = Registry.CurrentUser.OpenSubKey(AutoCadRegistryRoot + versionKey + StringTable2.GetString(789) + key, false))
                             {
-                                return true;
+                                if (Convert.ToBoolean(profileKey.GetValue(StringTable2.GetString(6839))))
+                                {
+                                    return true;
+                                }
                             }
                         }
                     }

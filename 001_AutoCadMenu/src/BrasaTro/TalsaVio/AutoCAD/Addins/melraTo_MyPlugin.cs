@@ -210,7 +210,9 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
                 {
 
                 // Subscribing before CheckForUpdate means a notification raised during the call is
-                // still handled.
+                // still handled. The handler is detached first, so a failed check that is tried
+                // again on the next idle leaves one subscription.
+                BrasaTro.TalsaVio.Controls.ScriptEditor.UpdateManagement.UpdateNotify.OnUpdateAvailable -= new BrasaTro.TalsaVio.Controls.ScriptEditor.Events.AutoUpdateEventHandler(AutoUpdateAvailHandler);
                 BrasaTro.TalsaVio.Controls.ScriptEditor.UpdateManagement.UpdateNotify.OnUpdateAvailable += new BrasaTro.TalsaVio.Controls.ScriptEditor.Events.AutoUpdateEventHandler(AutoUpdateAvailHandler);
                 BrasaTro.TalsaVio.Controls.ScriptEditor.UpdateManagement.UpdateNotify.CheckForUpdate(false, Brasatro.Talsavio.Licensing.AutoCAD.melraTo.InitializeLicense.HostAssembly);
                 CheckForUpdateComplete = true;
