@@ -92,6 +92,10 @@ namespace melraTo.Tests
             Assert.Equal(new[] { "S1", "S2" }, Texts(commands.StartupCommands));
             Assert.Equal(new[] { "C1", "C2" }, Texts(commands.CloseCommands));
             Assert.Equal(4, moves.Count);
+
+            commands.MoveUp(commands["C1"], 0);
+            commands.MoveUp(commands["C2"], 0);
+            Assert.Equal(new[] { "D1", "D2", "D3", "D4", "C1", "C2" }, Texts(commands.DrawingCommands));
         }
 
         [Fact]

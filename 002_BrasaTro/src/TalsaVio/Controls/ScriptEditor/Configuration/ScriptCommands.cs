@@ -316,6 +316,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
             try
             {               
                 List.Remove(_RemObject);
+                _RemObject.OnLispCommandsFound -= new ScriptOperationEventHandler(_NewObject_OnLispCommandsFound);
                 if (OnCommandRemoved != null)
                 {
                     objEventArgs = new ScriptOperationEventArgs();
@@ -537,10 +538,9 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
                             SelectedOperation.ExecuteOrder = _ObserversCollection.Count + 1;
 
                             _iCounter = 1;
-                            // Read after CommandType changed to Drawings, so the moved command is
-                            // included. Its order Count + 1 already sorts last, so renumbering
-                            // keeps it last as n.
-                            foreach (ScriptCommand _Command in DrawingCommands)
+                            // Read after CommandType changed, so the moved command is excluded and
+                            // the remaining Close commands are renumbered 1..n with no gap.
+                            foreach (ScriptCommand _Command in CloseCommands)
                             {
                                 _Command.ExecuteOrder = _iCounter++;
                             }
@@ -854,6 +854,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
             ScriptOperationEventArgs objEventArgs;
 
             List.Insert(iPosition, SelectedOperation);
+            SelectedOperation.OnLispCommandsFound += new ScriptOperationEventHandler(_NewObject_OnLispCommandsFound);
 
             if (OnCommandOrderChanged != null)
             {
@@ -899,6 +900,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
                         // List.Add bypasses this class's Add methods, so no OnCommandAdded is
                         // raised per command. OnCommandsLoaded is raised once below.
                         Int32 _Index = List.Add(_Command);
+                        _Command.OnLispCommandsFound += new ScriptOperationEventHandler(_NewObject_OnLispCommandsFound);
                     }
                 }
                 catch
@@ -908,6 +910,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
                     {
                         System.Console.WriteLine(_Command.Command);
                         Int32 _Index = List.Add(_Command);
+                        _Command.OnLispCommandsFound += new ScriptOperationEventHandler(_NewObject_OnLispCommandsFound);
                     }
                 }
 
