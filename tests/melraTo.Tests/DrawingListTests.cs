@@ -57,8 +57,18 @@ namespace melraTo.Tests
 
                 Assert.False(files.IsLicenced);
                 Assert.Equal(new[] { "a.dwg", "b.dwg" }, files.Cast<FileObject>().Select(f => f.Name));
-                Assert.Equal(3, added);
+                Assert.Equal(2, added);
             }
+        }
+
+        [Fact]
+        public void ADrawingConvertsToItsWrapperAndBack()
+        {
+            FileObject drawing = new FileObject(Path.Combine("dwg", "a.dwg"));
+            ScriptFileObject wrapper = (ScriptFileObject)drawing.ConvertTo(drawing, typeof(ScriptFileObject));
+
+            Assert.Equal(1, wrapper.Count);
+            Assert.Same(drawing, new ScriptFileObject().ConvertTo(wrapper, typeof(FileObject)));
         }
     }
 }

@@ -124,15 +124,16 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
 				   (List.IndexOf(_NewObject) <= 0))
 				{
 					if (this[_NewObject.FileName] == null)
-					List.Add(_NewObject);
-					
-					// The added event is raised even when an entry with this file name already
-					// stopped List.Add from running.
-					if(!(OnFileSystemObjectAdded==null))
 					{
-						xEArgs = new FileSystemListEventArgs();
-						xEArgs.DataObject = _NewObject;
-						this.OnFileSystemObjectAdded(_NewObject, xEArgs);
+						List.Add(_NewObject);
+						
+						// The added event is raised only when the entry was added.
+						if(!(OnFileSystemObjectAdded==null))
+						{
+							xEArgs = new FileSystemListEventArgs();
+							xEArgs.DataObject = _NewObject;
+							this.OnFileSystemObjectAdded(_NewObject, xEArgs);
+						}
 					}
 				}
 			} 

@@ -36,9 +36,12 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
             get { return File.Name; }
         }
 
+        /// <summary>
+        /// The number of files wrapped: 1 once File is set, else 0.
+        /// </summary>
         public int Count
         {
-            get { return Count; }
+            get { return File == null ? 0 : 1; }
         }
 
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
@@ -70,10 +73,10 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
 
         public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
         {
+            // The wrapped FileObject is returned, not a copy.
             if (destinationType == typeof(FileObject))
             {
-                ScriptFileObject o = new ScriptFileObject();
-                o.File = (FileObject)value;
+                return ((ScriptFileObject)value).File;
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }
