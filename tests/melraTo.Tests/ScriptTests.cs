@@ -98,6 +98,10 @@ namespace melraTo.Tests
 
                 Assert.Null(collection.Script);
                 Assert.False(File.Exists(file));
+
+                collection.FileList = null;
+                collection.SaveScript(file);
+                Assert.False(File.Exists(file));
             }
         }
 
@@ -129,6 +133,26 @@ namespace melraTo.Tests
                 Assert.Equal(Texts(written.CloseCommands), Texts(read.CloseCommands));
                 Assert.Equal(saveOnClose, read.SaveOnClose);
                 Assert.Equal(exitOnFinish, read.ExitOnFinish);
+            }
+        }
+
+        [Fact]
+        public void LoadScriptReadsAOneDrawingScriptAndEndsAFailedLoad()
+        {
+            using (TempFolder folder = new TempFolder())
+            {
+                string drawing = Path.Combine(folder.Path, "plan.dwg");
+                string file = Path.Combine(folder.Path, "one.scr");
+                Script(false, true, false, drawing).SaveScript(file);
+
+                ScriptCollection read = new ScriptCollection();
+                read.FileList = new ObservableCollection<FileObject>();
+                read.LoadScript(file);
+                Assert.Equal(new[] { "ZOOM E", "(setq done 1)" }, Texts(read.DrawingCommands).Take(2));
+                Assert.False(read.IsLoadingScript);
+
+                read.LoadScript(Path.Combine(folder.Path, "missing.scr"));
+                Assert.False(read.IsLoadingScript);
             }
         }
 

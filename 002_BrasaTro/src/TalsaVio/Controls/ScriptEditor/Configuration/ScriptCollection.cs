@@ -141,7 +141,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
                 {
                     // Returns null when there are no drawing commands or no files, so SaveScript
                     // writes nothing. Any exception thrown while building, including a null
-                    // FileList, is caught below and yields an empty string instead.
+                    // FileList, is caught below and also yields null.
                     if (_scrCommands.DrawingCommands == null || FileList.Count == 0)
                     {
                         return null;
@@ -266,7 +266,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
                     sStart += string.Format(sOpenDrawing, sFinish);
                     sData = sStart;
                 }
-                catch { sData = ""; }
+                catch { sData = null; }
                 return sData;
             }
 
@@ -275,8 +275,8 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
         public void SaveScript(string sFileName)
         {
             StreamWriter sw;
-            // Script is built again for the write. If building fails it returns an empty string,
-            // not null, so an empty file is still created.
+            // Script is built again for the write. If building fails it returns null, so
+            // nothing is written.
             if (Script != null)
             {
                 sw = new StreamWriter(sFileName);
@@ -288,7 +288,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
         public void LoadScript(string sFileName)
         {
             int iLineCount = 0;
-            StreamReader sr;
+            StreamReader sr = null;
             string sDrawings;
             string[] saFileContents;
             StringCollection sStartCommands;
@@ -393,6 +393,13 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+            }
+            finally
+            {
+                // A failed load is no longer loading, and its file is released.
+                IsLoadingScript = false;
+                if (sr != null)
+                    sr.Close();
             }
         }
 
@@ -557,20 +564,20 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
             saDrawings = new StringCollection();
             bAdd = true;
 
-            // Requires at least two drawing lines. The commands are read only from the block
+            // Requires at least one drawing line. The commands are read only from the block
             // between the first and second drawings, which assumes every drawing got the same
-            // commands.
+            // commands; with one drawing the block runs to the end of the file.
             StringCollection scScriptDrawings = ScriptDrawingsList(saFileContents);
 
             sFirstDrawing = scScriptDrawings[0];
-            sSecondDrawing = scScriptDrawings[1];
+            sSecondDrawing = scScriptDrawings.Count > 1 ? scScriptDrawings[1] : null;
 
 
             i = Array.IndexOf(saFileContents, sFirstDrawing) + 1;
 
             // Stops early at the first line matching an open command pattern, so any line of that
             // kind between drawings is not taken as a drawing command.
-            for (; i < Array.IndexOf(saFileContents, sSecondDrawing); i++)
+            for (; i < (sSecondDrawing == null ? saFileContents.Length : Array.IndexOf(saFileContents, sSecondDrawing)); i++)
             {
                 if (saFileContents[i].ToLower().Contains(Constants.OPEN_COMMAND_LC) ||
                     saFileContents[i].ToLower().Contains(Constants.OPEN_COMMAND_DOT))
