@@ -82,7 +82,7 @@ namespace melraTo.Tests
         }
 
         [Fact]
-        public void OpenReadsBothFormsAndRefusesAFileItDidNotWrite()
+        public void OpenReadsBothFormsAndRefusesAFileItDidNotWriteAndSaveReportsAFailedWrite()
         {
             using (TempFolder folder = new TempFolder())
             {
@@ -96,6 +96,11 @@ namespace melraTo.Tests
 
                 string foreign = folder.File("notes.txt", "not a saved object");
                 Assert.ThrowsAny<System.Exception>(() => XMLSerializer.Open(foreign));
+
+                string unwritable = Path.Combine(folder.Path, "missing", "commands.xml");
+                Assert.ThrowsAny<System.Exception>(() => XMLSerializer.Save(commands, unwritable, false));
+                Assert.ThrowsAny<System.Exception>(() => XMLSerializer.Save(commands, unwritable, true));
+                Assert.ThrowsAny<System.Exception>(() => XMLSerializer.Save(typeof(ScriptCommands), commands, unwritable, false));
             }
         }
     }

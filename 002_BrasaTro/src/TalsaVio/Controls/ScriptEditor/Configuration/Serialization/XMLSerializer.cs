@@ -29,8 +29,8 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.Serialization
 
         /// <summary>
         /// With bBinary false, plain XmlSerializer output for objectType is written; with true,
-        /// SharpSerializer binary is written. Exceptions are caught and not rethrown, so callers
-        /// cannot tell whether the file was written.
+        /// SharpSerializer binary is written. Exceptions reach the caller, and the file is closed
+        /// either way.
         /// </summary>
         public static void Save(Type objectType, object objectToSerialize, string filename, bool bBinary)
         {
@@ -45,7 +45,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.Serialization
                     temp.Close();
                     return;
                 }
-                catch (Exception) { return; }
+                finally { if (temp != null) temp.Close(); }
             }
 
             try
@@ -54,7 +54,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.Serialization
                 new SharpSerializer(true).Serialize(objectToSerialize, tempBin);
                 tempBin.Close();
             }
-            catch (Exception) { }
+            finally { if (tempBin != null) tempBin.Close(); }
         }
 
         public static void Save(object objectToSerialize, string filename, bool bBinary)
@@ -71,7 +71,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.Serialization
                     temp.Close();
                     return;
                 }
-                catch (Exception) { return; }
+                finally { if (temp != null) temp.Close(); }
             }
 
             try
@@ -80,19 +80,22 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.Serialization
                 new SharpSerializer(true).Serialize(objectToSerialize, tempBin);
                 tempBin.Close();
             }
-            catch (Exception) { }
+            finally { if (tempBin != null) tempBin.Close(); }
         }
 
         public static object Open(string filename,  object objectToSerialize, out String RootName)
         {
             Stream temp = File.Open(filename, FileMode.Open);
-            XmlSerializer x = new XmlSerializer (objectToSerialize.GetType());
+            try
+            {
+                XmlSerializer x = new XmlSerializer (objectToSerialize.GetType());
 
-            // RootName is always returned empty from this overload.
-            RootName = "";
-            object b = x.Deserialize(CreateXmlReader(temp));
-            temp.Close();
-            return b;
+                // RootName is always returned empty from this overload.
+                RootName = "";
+                object b = x.Deserialize(CreateXmlReader(temp));
+                return b;
+            }
+            finally { temp.Close(); }
         }
 
         /// <summary>
@@ -107,9 +110,12 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.Serialization
                 return p.Deserialize(sFileName); 
             }
             Stream temp = File.OpenRead(sFileName);
-            object b = new SharpSerializer(true).Deserialize(temp);
-            temp.Close();
-            return b;
+            try
+            {
+                object b = new SharpSerializer(true).Deserialize(temp);
+                return b;
+            }
+            finally { temp.Close(); }
         }
 
         public static object Open(string sFileName, out String RootName)
