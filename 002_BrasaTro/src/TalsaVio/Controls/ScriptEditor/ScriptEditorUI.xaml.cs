@@ -271,7 +271,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             _ScriptCollection.FileList = Files.Selectedfiles;
             // The address box is filled from the first file's folder only when it is empty, so a
             // folder the user typed is kept.
-            if (this.acbAddress.Text == "")
+            if (this.acbAddress.Text == "" && Files.Count > 0)
                 this.acbAddress.Text = Files[0].Path;
             this.RefreshFiles();
         }
@@ -313,14 +313,14 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
         }
 
         /// <summary>
-        /// Rebuilds the command list from the loaded collection, replacing the list box's
-        /// ScriptCommands instance.
+        /// Rebuilds the command list from the loaded collection inside the list box's
+        /// ScriptCommands instance, so its handlers stay attached.
         /// </summary>
         private void _ScriptCollection_OnScriptCollectionLoaded(object sender, ScriptCollectionEventArgs e)
         {
             this.RefreshFiles();
 
-            Operations = new ScriptCommands();
+            Operations.Clear();
             foreach (ScriptCommand cmd in (ScriptCommands)e.Operations)
                 this.Operations.Add(cmd);
 
@@ -436,8 +436,11 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
 
         void _ScriptCollection_OnScriptFileLoaded(object sender, ScriptCollectionEventArgs e)
         {
-            // The loaded file's commands replace the list box's collection.
-            this.Operations = (ScriptCommands)e.DataObject;
+            // The loaded file's commands replace those in the list box's collection, which keeps
+            // the handlers attached to it.
+            this.Operations.Clear();
+            foreach (ScriptCommand cmd in (ScriptCommands)e.DataObject)
+                this.Operations.Add(cmd);
             this.RefreshOperations();
             OnPropertyChanged("SaveState");
 
@@ -1083,6 +1086,9 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
 
             // The add and remove notices keep the script's drawing list and the Clear button in
             // step with the collection.
+            // Detached first, so reading the folder again leaves one handler of each.
+            this._FileSystemList.OnFileSystemObjectAdded -= new FileSystemListEventHandler(FileChoices_OnFileSystemObjectAdded);
+            this._FileSystemList.OnFileSystemObjectRemoved -= new FileSystemListEventHandler(FileChoices_OnFileSystemObjectRemoved);
             this._FileSystemList.OnFileSystemObjectAdded += new FileSystemListEventHandler(FileChoices_OnFileSystemObjectAdded);
             this._FileSystemList.OnFileSystemObjectRemoved += new FileSystemListEventHandler(FileChoices_OnFileSystemObjectRemoved);
         }
@@ -1320,7 +1326,10 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             if (lvwProcessFiles.AllowDrop == false)
                 return;
             // Only the first dropped path is checked, and the extension test is case-sensitive.
-            // "A.SCR" is refused while "A.scr" is accepted. The drag must carry a FileDrop list.
+            // "A.SCR" is refused while "A.scr" is accepted. A drag without a FileDrop list, such
+            // as text, is left alone here and in the other drag handlers.
+            if (!e.Data.GetDataPresent(DataFormats.FileDrop))
+                return;
             FileInfo fi = new FileInfo(((string[])e.Data.GetData(DataFormats.FileDrop))[0]);
             if (fi.Extension != ".scr")
                 if (fi.Extension != ".lsp")
@@ -1339,6 +1348,8 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
 
         private void lvwProcessFiles_Drop(object sender, System.Windows.DragEventArgs e)
         {
+            if (!e.Data.GetDataPresent(DataFormats.FileDrop))
+                return;
             FileInfo fi = new FileInfo(((string[])e.Data.GetData(DataFormats.FileDrop))[0]);
             // Only a .scr drop is loaded. A .lsp file passes DragEnter but has no effect here.
             if(fi.Extension == ".scr")
@@ -1351,6 +1362,8 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
         {
             // Opens the process list to .scr files and the select list to .lsp files. Any other
             // extension changes nothing.
+            if (!e.Data.GetDataPresent(DataFormats.FileDrop))
+                return;
             FileInfo fi = new FileInfo(((string[])e.Data.GetData(DataFormats.FileDrop))[0]);
             if (fi.Extension == ".scr")
               lvwProcessFiles.AllowDrop = true;
@@ -1367,6 +1380,8 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
 
         private void lvwSelectFiles_DragEnter(object sender, System.Windows.DragEventArgs e)
         {
+            if (!e.Data.GetDataPresent(DataFormats.FileDrop))
+                return;
             FileInfo fi = new FileInfo(((string[])e.Data.GetData(DataFormats.FileDrop))[0]);
             // .lsp and .mnl files open the select list to drops. Other extensions leave AllowDrop
             // as it was.
@@ -1745,6 +1760,10 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
 
         private void lvwSelectFiles_GotFocus(object sender, RoutedEventArgs e)
         {
+            // Detached first, so each button keeps one Click handler however often the list
+            // gains focus.
+            this.btnAddAll.Click -= new RoutedEventHandler(btnAddAll_Click);
+            this.btnAddSelected.Click -= new RoutedEventHandler(btnAddSelected_Click);
             this.btnAddAll.Click += new RoutedEventHandler(btnAddAll_Click);
             this.btnAddSelected.Click += new RoutedEventHandler(btnAddSelected_Click);
         }
@@ -1792,9 +1811,9 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
         }
 
         /// <summary>
-        /// Appends names to FileList and SelectedFileList only when they are not already there; it
-        /// never removes a name. Entries are keyed by file name alone, so drawings with the same
-        /// name in two folders share one entry.
+        /// Appends names to FileList only when they are not already there; it never removes one
+        /// from it. SelectedFileList is rebuilt from the current selection. Entries are keyed by
+        /// file name alone, so drawings with the same name in two folders share one entry.
         /// </summary>
         void SaveFileList()
         {
@@ -1810,6 +1829,8 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
                     int iResult = Settings.Default.FileList.Add(fo.FileName);
                 }
             }
+            if (Settings.Default.SelectedFileList != null)
+                Settings.Default.SelectedFileList.Clear();
             foreach (FileObject fo in this._FileSystemList.Selectedfiles)
             {
                 if (Settings.Default.SelectedFileList == null)
@@ -1861,6 +1882,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
                 try
                 {
                     WebResponse response = req.GetResponse();
+                    response.Close();
                     bResult = true;
                 }
                 catch (WebException)
