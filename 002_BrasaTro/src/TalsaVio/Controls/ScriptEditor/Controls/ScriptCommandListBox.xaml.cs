@@ -567,7 +567,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls {
             openFileDialog.CheckFileExists = true;
             openFileDialog.CheckPathExists = true;
             openFileDialog.DefaultExt = ".lsp";
-            openFileDialog.Filter = "Lisp Files (*.lsp)|(*.lsp)";
+            openFileDialog.Filter = "Lisp Files (*.lsp)|*.lsp";
             if ((openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)) {
                 this.acbOperation.Text = openFileDialog.FileName;
             }
@@ -1120,6 +1120,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls {
                     }
                 }
                 this.EditOperation();
+                this.bEditCommand = false;
             }
             // Not reached after the early returns above, which leave the text in the box.
             this.acbOperation.Text = "";
@@ -1137,7 +1138,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls {
         
         internal bool AllowMoveUp {
             get {
-                if ((this._lvwActiveCommands.HasItems && (this._lvwActiveCommands.SelectedItem == null))) {
+                if ((this._lvwActiveCommands.HasItems && (this._lvwActiveCommands.SelectedItem != null))) {
                     if ((this._ActiveCommandType == CommandType.Startup)) {
                         return (this._lvwActiveCommands.SelectedIndex != 0);
                     }
@@ -1150,9 +1151,9 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls {
         internal bool AllowMoveDown {
             get {
                 if (this._lvwActiveCommands.HasItems) {
-                    if ((this._lvwActiveCommands.SelectedItem == null)) {
+                    if ((this._lvwActiveCommands.SelectedItem != null)) {
                         if ((this._ActiveCommandType == CommandType.Close)) {
-                            return (this._lvwActiveCommands.SelectedIndex != this._lvwActiveCommands.Items.Count);
+                            return (this._lvwActiveCommands.SelectedIndex != (this._lvwActiveCommands.Items.Count - 1));
                         }
                         return true;
                     }
@@ -1573,20 +1574,23 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls {
             // so we want to set the active command to some command;
             // either select, add;
             if ((this.lvwLispCommands.IsVisible == false)) {
-                // Hiding with no active command means a new command, so the pending _scNewCommand
-                // is appended with the function the double-click set. Otherwise the chosen
-                // function goes onto the command being edited, and SelectedValue must not be null.
-                if ((this._scActiveCommand == null)) {
+                // Hiding with no command being edited (as ProcessCommandLine decides) means a new
+                // command, so the pending _scNewCommand is appended with the function the
+                // double-click set. Otherwise the chosen function goes onto the command being
+                // edited, and SelectedValue must not be null.
+                if (((this._scActiveCommand == null) 
+                            || (this.bEditCommand == false))) {
                     this.AddOperation(this._ActiveCommandType, (this._lvwActiveCommands.Items.Count + 1));
                 }
                 else {
                     this._scActiveCommand.LispCommand = this.lvwLispCommands.SelectedValue.ToString();
                     this.RefreshOperations();
                 }
-                // Both paths finish the pending command, so the box and _scNewCommand are cleared
-                // for the next entry.
+                // Both paths finish the pending command, so the box, _scNewCommand and the edit
+                // flag are cleared for the next entry.
                 this.acbOperation.Text = "";
                 this._scNewCommand = null;
+                this.bEditCommand = false;
             }
             else {
                 this.lvwCloseCommands.Focusable = true;
@@ -1598,14 +1602,18 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls {
         }
         
         /// <summary>
-        /// Shows the function list below the entry box. ItemsSource is taken from _LispCommands
-        /// only while it is unset. The handlers are attached on each change from hidden to shown.
+        /// Shows the function list below the entry box. ItemsSource follows _LispCommands, so a
+        /// second lisp file shows its own functions. The handlers are attached on each change from
+        /// hidden to shown, after any earlier ones are detached.
         /// </summary>
         internal System.Object ShowLispCommands() {
-            if ((this.lvwLispCommands.ItemsSource == null)) {
+            if ((this.lvwLispCommands.ItemsSource != this._LispCommands)) {
                 this.lvwLispCommands.ItemsSource = this._LispCommands;
             }
             if ((this.lvwLispCommands.Visibility != System.Windows.Visibility.Visible)) {
+                this.lvwLispCommands.MouseDoubleClick -= new System.Windows.Input.MouseButtonEventHandler(this.lvwLispCommands_MouseDoubleClick);
+                this.lvwLispCommands.IsVisibleChanged -= new System.Windows.DependencyPropertyChangedEventHandler(this.lvwLispCommands_IsVisibleChanged);
+                this.lvwLispCommands.KeyUp -= new System.Windows.Input.KeyEventHandler(this.lvwLispCommands_KeyUp);
                 this.lvwLispCommands.MouseDoubleClick += new System.Windows.Input.MouseButtonEventHandler(this.lvwLispCommands_MouseDoubleClick);
                 this.lvwLispCommands.IsVisibleChanged += new System.Windows.DependencyPropertyChangedEventHandler(this.lvwLispCommands_IsVisibleChanged);
                 this.lvwLispCommands.KeyUp += new System.Windows.Input.KeyEventHandler(this.lvwLispCommands_KeyUp);
