@@ -101,7 +101,7 @@ namespace BrasaTro.Support
 				foreach (string key in assemblyResources.Keys)
 				{
 					// Matches keys that start with the requested full name; the first hit in hash
-					// order is used.
+					// order is used, and the loaded assembly is cached under that key.
 					if (!key.StartsWith(name))
 					{
 						continue;
@@ -112,6 +112,7 @@ namespace BrasaTro.Support
 						return assembly;
 					}
 					resourceName = assemblyResources[key] as string;
+					name = key;
 					break;
 				}
 				if (resourceName.Length == 0)
@@ -186,7 +187,7 @@ namespace BrasaTro.Support
 						string assemblyPath = WriteTempFile(rawAssembly, resourceName, shortName, AutoCadMenu.StringTable2.GetString(6726));
 						if (rawSymbols != null)
 						{
-							WriteTempFile(rawAssembly, resourceName, shortName, AutoCadMenu.StringTable2.GetString(6735));
+							WriteTempFile(rawSymbols, resourceName, shortName, AutoCadMenu.StringTable2.GetString(6735));
 						}
 						assembly = Assembly.LoadFile(assemblyPath);
 					}
