@@ -34,6 +34,8 @@ namespace melraTo.Tests
                 Assert.Equal(new[] { "-LAYER S 0" }, loaded.StartupCommands.Select(c => c.Command));
                 Assert.Equal(new[] { "ZOOM E", "(setq done 1)" }, loaded.DrawingCommands.Select(c => c.Command));
                 Assert.Equal(new[] { "QSAVE" }, loaded.CloseCommands.Select(c => c.Command));
+
+                Assert.ThrowsAny<System.Exception>(() => loaded.Load(Path.Combine(folder.Path, "missing.xml")));
             }
         }
 

@@ -871,8 +871,8 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
 
         /// <summary>
         /// The current commands are cleared before the file is read, with no OnCommandRemoved or
-        /// OnCommandsCleared. If both read attempts fail, the list stays empty and the error only
-        /// reaches the console.
+        /// OnCommandsCleared. If both read attempts fail, the list stays empty and the error is
+        /// written to the console and thrown to the caller.
         /// </summary>
         public void Load(String sFileName)
         {
@@ -927,6 +927,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
             catch (Exception ex)
             {
                 System.Console.WriteLine(ex.Message);
+                throw;
             }
         }
 
