@@ -383,8 +383,6 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
                     eEvt.ScriptIsReady = true;
                     OnScriptFileLoaded(this, eEvt);
                 }
-
-                IsLoadingScript = false;
             }
             catch (Exceptions.LicenseException)
             {
@@ -396,7 +394,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
             }
             finally
             {
-                // A failed load is no longer loading, and its file is released.
+                // Loading ends here, also after a failure, and a file left open is released.
                 IsLoadingScript = false;
                 if (sr != null)
                     sr.Close();
@@ -571,13 +569,13 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
 
             sFirstDrawing = scScriptDrawings[0];
             sSecondDrawing = scScriptDrawings.Count > 1 ? scScriptDrawings[1] : null;
-
+            int iEnd = sSecondDrawing == null ? saFileContents.Length : Array.IndexOf(saFileContents, sSecondDrawing);
 
             i = Array.IndexOf(saFileContents, sFirstDrawing) + 1;
 
             // Stops early at the first line matching an open command pattern, so any line of that
             // kind between drawings is not taken as a drawing command.
-            for (; i < (sSecondDrawing == null ? saFileContents.Length : Array.IndexOf(saFileContents, sSecondDrawing)); i++)
+            for (; i < iEnd; i++)
             {
                 if (saFileContents[i].ToLower().Contains(Constants.OPEN_COMMAND_LC) ||
                     saFileContents[i].ToLower().Contains(Constants.OPEN_COMMAND_DOT))

@@ -42,7 +42,6 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.Serialization
                     temp = File.Create(filename);
                     XmlSerializer x = new XmlSerializer(objectType);
                     x.Serialize(temp, objectToSerialize);
-                    temp.Close();
                     return;
                 }
                 finally { if (temp != null) temp.Close(); }
@@ -52,7 +51,6 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.Serialization
             {
                 tempBin = File.Create(filename);
                 new SharpSerializer(true).Serialize(objectToSerialize, tempBin);
-                tempBin.Close();
             }
             finally { if (tempBin != null) tempBin.Close(); }
         }
@@ -68,7 +66,6 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.Serialization
                     // Uses the runtime type, so objectToSerialize must not be null.
                     XmlSerializer x = new XmlSerializer(objectToSerialize.GetType());
                     x.Serialize(temp, objectToSerialize);
-                    temp.Close();
                     return;
                 }
                 finally { if (temp != null) temp.Close(); }
@@ -78,7 +75,6 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.Serialization
             {
                 tempBin = File.Create(filename);
                 new SharpSerializer(true).Serialize(objectToSerialize, tempBin);
-                tempBin.Close();
             }
             finally { if (tempBin != null) tempBin.Close(); }
         }
