@@ -138,10 +138,11 @@ namespace AutoCadMenu
             ActiveDocument = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database db = ActiveDocument.Database;
             // ACADPREFIX lists the support folders separated by semicolons; the first one is used.
-            _mainCuiFile = Application.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0] + MainCuiFileSuffix;
+            string supportFolder = Application.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0];
+            _mainCuiFile = supportFolder + MainCuiFileSuffix;
             _mainCustomizationSection = new Autodesk.AutoCAD.Customization.CustomizationSection(_mainCuiFile, false);
             // Create a customization file pointing to an already-loaded DWG CUI
-            MenuFileDirectory = System.IO.Path.GetDirectoryName(Application.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0]);
+            MenuFileDirectory = System.IO.Path.GetDirectoryName(supportFolder);
             MenuFile = "TaldarenSolrolia.cui";
             // An existing file is loaded so macros, menus and toolbars from an earlier install are
             // reused; otherwise the section only exists in memory until Save writes it to this
@@ -168,9 +169,10 @@ namespace AutoCadMenu
                 // create the partial customization section.
                 if (_mainCustomizationSection == null)
                 {
-                    _mainCuiFile = Application.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0] + MainCuiFileSuffix;
+                    string supportFolder = Application.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0];
+                    _mainCuiFile = supportFolder + MainCuiFileSuffix;
                     _mainCustomizationSection = new Autodesk.AutoCAD.Customization.CustomizationSection(_mainCuiFile, false);
-                    MenuFileDirectory = System.IO.Path.GetDirectoryName(Application.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0]);
+                    MenuFileDirectory = System.IO.Path.GetDirectoryName(supportFolder);
                     MenuFile = "TaldarenSolrolia.cui";
                 }
                 return File.Exists(MenuFileDirectory + @"\" + MenuFile);
