@@ -140,7 +140,7 @@ namespace AutoCadMenu
                         // A missing key leaves rk null, the catch below swallows the error, and
                         // the default true is returned. A key without the value yields 0 from
                         // Convert.ToInt32(null), so false.
-                        enabled = Convert.ToBoolean(Convert.ToBoolean(Convert.ToInt32(rk.GetValue(StringTable2.GetString(6839)))));
+                        enabled = Convert.ToBoolean(Convert.ToInt32(rk.GetValue(StringTable2.GetString(6839))));
 
                         rk.Close();
                     }
@@ -191,8 +191,6 @@ namespace AutoCadMenu
 
             FileSecurity security = default(FileSecurity);
 
-            Exception exceptionCatched = null;
-
             try
             {
                 if (File.Exists(directory + StringTable2.GetString(6928)))
@@ -229,12 +227,10 @@ namespace AutoCadMenu
             }
             catch (Exception ex)
             {
-                exceptionCatched = ex;
-
                 // Errors are logged, not rethrown; the log file is overwritten, so it holds only
                 // the latest message.
                 StreamWriter sw = new StreamWriter(Environment.GetEnvironmentVariable(StringTable2.GetString(2854)) + StringTable2.GetString(7160));
-                sw.WriteLine(exceptionCatched.Message);
+                sw.WriteLine(ex.Message);
                 sw.Close();
             }
         }
@@ -247,8 +243,6 @@ namespace AutoCadMenu
 
                 CustomizationSection cuiSection = new CustomizationSection((string)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable
                   (StringTable2.GetString(5085)));
-
-                string[] pCuiFiles = cuiSection.PartialCuiFiles;
 
                 IEnumerator e = cuiSection.Workspaces.GetEnumerator();
 
@@ -268,14 +262,14 @@ namespace AutoCadMenu
                           MenuGroup.RibbonRoot.FindTabWithAlias
                             (RibbonTabAlias);
 
-                        ICollection mergedItems = cuiSection.MergeOrAddTabToWorkspace(workspace,
+                        cuiSection.MergeOrAddTabToWorkspace(workspace,
                                tabSource);
 
                         // Saving and reloading happen once per changed workspace, not once at the
                         // end.
                         if (cuiSection.IsModified)
                         {
-                            bool success = cuiSection.Save();
+                            cuiSection.Save();
 
                             Autodesk.AutoCAD.ApplicationServices.Application.ReloadAllMenus();
                         }

@@ -84,7 +84,7 @@ namespace AutoCadMenu
 
         #region CustomizationElements
         private static Autodesk.AutoCAD.Customization.CustomizationSection _customizationSection;
-        private static Autodesk.AutoCAD.Customization.CustomizationSection _tempCustomziationSection;
+        private static Autodesk.AutoCAD.Customization.CustomizationSection _tempCustomizationSection;
         private static Autodesk.AutoCAD.Customization.CustomizationSection _mainCustomizationSection;
         private static string _mainCuiFile;
         private static Autodesk.AutoCAD.Customization.Workspace _menuWS;
@@ -104,7 +104,7 @@ namespace AutoCadMenu
                 {
                     // Any failure in the lookup, including a missing section, group or macro
                     // group, is reported as a null collection.
-                    MenuMacroGroup macroGroup = _tempCustomziationSection.MenuGroup.FindMacroGroup(MenuSubPopMenuName);
+                    MenuMacroGroup macroGroup = _tempCustomizationSection.MenuGroup.FindMacroGroup(MenuSubPopMenuName);
                     macroCollection = macroGroup.MenuMacros;
                 }
                 catch
@@ -185,7 +185,7 @@ namespace AutoCadMenu
         {
             // Depends on InitializeMenu having set the path and the partial section; the result is
             // not used.
-            bool mgWasRemoved = _mainCustomizationSection.RemovePartialMenu
+            _mainCustomizationSection.RemovePartialMenu
                 (MenuFileDirectory + @"\" + MenuFile, _customizationSection.MenuGroup.Name);
         }
 
@@ -231,8 +231,8 @@ namespace AutoCadMenu
                 ToolbarManager.InitializeToolbars(_menuToolBar, _secondToolBar);
                 // The file is saved before the partial menu is unloaded by its file name; neither
                 // result affects the return value.
-                bool cuiIsSaved = _customizationSection.Save();
-                bool wasUnloaded = Autodesk.AutoCAD.ApplicationServices.Application.UnloadPartialMenu(_customizationSection.CUIFileName);
+                _customizationSection.Save();
+                Autodesk.AutoCAD.ApplicationServices.Application.UnloadPartialMenu(_customizationSection.CUIFileName);
                 ActiveDocument.Editor.WriteMessage("m4" + System.Environment.NewLine);
 
                 return true;
@@ -246,9 +246,8 @@ namespace AutoCadMenu
         internal static bool CreatePopMenu()
         {
             System.Collections.Specialized.StringCollection subItemCol;
-            // The null casts only give the var declarations their types.
-            var popMenu = null as Autodesk.AutoCAD.Customization.PopMenu;
-            var subPopMenu = null as Autodesk.AutoCAD.Customization.PopMenu;
+            Autodesk.AutoCAD.Customization.PopMenu popMenu = null;
+            Autodesk.AutoCAD.Customization.PopMenu subPopMenu = null;
             try
             {
                 ActiveDocument.Editor.WriteMessage("m pop 0" + System.Environment.NewLine);
@@ -363,8 +362,8 @@ namespace AutoCadMenu
             bool testResult = false;
             try
             {
-                var subPopMenu = null as Autodesk.AutoCAD.Customization.PopMenu;
-                var popMenuItem = null as Autodesk.AutoCAD.Customization.PopMenuItemBase;
+                Autodesk.AutoCAD.Customization.PopMenu subPopMenu = null;
+                Autodesk.AutoCAD.Customization.PopMenuItemBase popMenuItem = null;
                 int j;
                 testResult = false;
                 ActiveDocument.Editor.WriteMessage("m unload pop 0" + System.Environment.NewLine);

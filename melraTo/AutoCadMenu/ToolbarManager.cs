@@ -11,6 +11,7 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Customization;
 using System.Security.Policy;
+using BrasaTro.TalsaVio.AutoCAD.Addins.UI;
 
 namespace AutoCadMenu
 {
@@ -258,9 +259,9 @@ namespace AutoCadMenu
 			BitmapImage image = default(BitmapImage);
 			try
 			{
-				// The theme picks which grey becomes transparent: 192,192,192 for theme 0,
+				// The theme picks which grey becomes transparent: 192,192,192 for Dark,
 				// otherwise 93,93,93. This changes the caller's bitmap, not a copy.
-				if ((int)ScriptRibbon.AutoCADTheme == 0)
+				if (ScriptRibbon.AutoCADTheme == Theme.Dark)
 				{
 					bitmap.MakeTransparent(System.Drawing.Color.FromArgb(192, 192, 192));
 				}

@@ -79,7 +79,7 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
             }
             catch (Autodesk.AutoCAD.Runtime.Exception err)
             {
-                System.Windows.Forms.DialogResult resp = System.Windows.Forms.MessageBox.Show(err.Message);
+                System.Windows.Forms.MessageBox.Show(err.Message);
             }
             catch (System.Exception err)
             {
@@ -185,13 +185,13 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
                 cWindow.LicenseType = GetLicenseMessage();
                 // SDI above 0 means single-document mode.
                 lSingleDocMode = System.Convert.ToInt32(Application.GetSystemVariable("SDI"));
-                cWindow.SingleDocumentMode = lSingleDocMode > 0 ? true : false;
+                cWindow.SingleDocumentMode = lSingleDocMode > 0;
                 if (cWindow.SingleDocumentMode)
                 {
                     // DWGTITLED is 1 once the drawing has a file name and 0 for an unnamed new
                     // drawing; that value is what IsDirty gets.
                     lSingleDirty = System.Convert.ToInt32(Application.GetSystemVariable("DWGTITLED"));
-                    cWindow.IsDirty = lSingleDirty > 0 ? true : false;
+                    cWindow.IsDirty = lSingleDirty > 0;
                 }
             }
             catch (System.Exception err)
@@ -240,7 +240,6 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
 
             try
             {
-                /// colocaremos uma chamada de janela modal para acWindowUI
                 lDialogOk = Application.ShowModalWindow(cWindow);
 
                 if (lDialogOk.Value)
@@ -308,10 +307,10 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
                 {
                     // When the window is cancelled, any script file it produced is still stored,
                     // so the run command can offer it as the last script.
-                    string sDummyFormat = cWindow.ScriptFile;
-                    if (sDummyFormat != null)
+                    string sScriptFile = cWindow.ScriptFile;
+                    if (sScriptFile != null)
                     {
-                        RunGeneratedScript_CommandString = "_script " + sDummyFormat + ";";
+                        RunGeneratedScript_CommandString = "_script " + sScriptFile + ";";
                     }
                 }
             }
@@ -334,7 +333,7 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
             }
             catch (System.Exception err)
             {
-                System.Windows.Forms.DialogResult lResp = System.Windows.Forms.MessageBox.Show(err.Message);
+                System.Windows.Forms.MessageBox.Show(err.Message);
             }
         }
 
@@ -363,21 +362,20 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
         public void _taldarenAbout()
         {
             bool res = InitializeLicense.Load();
-            bool? DlgValue = Application.ShowModalWindow(InitializeLicense.ShowAboutWindow());
+            Application.ShowModalWindow(InitializeLicense.ShowAboutWindow());
         }
 
         [CommandMethod("CMSA_TOOLS", "CMSA_TLSC_HELP", "CMSA_TLSC_HELP", CommandFlags.Modal, null, "TALDARENScriptAC.chm", "How_it_works")]
         public void _taldarenHelp()
         {
-            System.Windows.Forms.Control control=null;
-            System.Windows.Forms.Help.ShowHelp(control, taldarenBrand.TALDARENHelpFile);
+            System.Windows.Forms.Help.ShowHelp(null, taldarenBrand.TALDARENHelpFile);
         }
 
         [CommandMethod("CMSA_TOOLS", "CMSA_TLSC_REG", "CMSA_TLSC_REG", CommandFlags.Modal, null, "TALDARENScriptAC.chm", "Register_Addin")]
         public void _taldarenRegister()
         {
             InitializeLicense.WindowTitle = "Register TALDARENScriptAC";
-            bool? DlgValue = Application.ShowModalWindow(InitializeLicense.ShowRegisterWindow(false));
+            Application.ShowModalWindow(InitializeLicense.ShowRegisterWindow(false));
             // Runs after the modal register window closes.
             InitializeLicense.DisableRegistrationEvents();
         }
@@ -526,11 +524,10 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
         {
             // If TEMP is unset, GetFiles gets null and throws out of the command. A file that
             // cannot be deleted throws and stops the loop.
-            string[] files = Directory.GetFiles(Environment.GetEnvironmentVariable("temp"), "_sbi_TALDARENScriptAC*.*");
+            string[] files = Directory.GetFiles(Environment.GetEnvironmentVariable("temp"), StringLiterals._CMSSCRIPTEDITORTEMP + "*.*");
             for (int i = 0; i < files.Length; i++)
             {
                 string file = files[i];
-                FileInfo fi = new FileInfo(file);
                 DateTime creationTime = File.GetCreationTime(file);
                 DateTime now = DateTime.Now;
                 // Age is measured from creation time. Example: a file created 8 days ago is

@@ -62,8 +62,6 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
         {
             try
             {
-                Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-
                 AssemblyLocation = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
                 Autodesk.AutoCAD.ApplicationServices.Core.Application.Idle += new EventHandler(ApplicationIdleEventHandler);
@@ -77,11 +75,11 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
             }
             catch (Autodesk.AutoCAD.Runtime.Exception e)
             {
-                DialogResult x = MessageBox.Show(e.Message);
+                MessageBox.Show(e.Message);
             }
             catch (System.Exception e)
             {
-                DialogResult x = MessageBox.Show(e.Message);
+                MessageBox.Show(e.Message);
             }
         }
         /// <summary>
@@ -148,7 +146,7 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
             }
             else if (e.Name.ToUpper() == AutoCadMenu.StringTable2.GetString(755))
             {
-                bool ret = AutoCadMenu.ScriptRibbon.ApplyPanelSource(true);
+                AutoCadMenu.ScriptRibbon.ApplyPanelSource(true);
             }
 
             // Checked separately, not as an else-if. A value of 1 installs the menu if it is not
@@ -162,9 +160,9 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
                     {
                         if (!AutoCadMenu.MenuManager.MenuReady)
                         {
-                            bool ret = AutoCadMenu.MenuManager.InstallMenu(); 
+                            AutoCadMenu.MenuManager.InstallMenu(); 
                         }
-                        bool ret1 = Autodesk.AutoCAD.ApplicationServices.Application.LoadPartialMenu(AutoCadMenu.MenuManager.MenuFileDirectory + AutoCadMenu.StringTable2.GetString(789) + AutoCadMenu.MenuManager.MenuFile);
+                        Autodesk.AutoCAD.ApplicationServices.Application.LoadPartialMenu(AutoCadMenu.MenuManager.MenuFileDirectory + AutoCadMenu.StringTable2.GetString(789) + AutoCadMenu.MenuManager.MenuFile);
                     }
                     else
                     {
@@ -174,7 +172,7 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
                             Autodesk.AutoCAD.ApplicationServices.Application.UnloadPartialMenu(AutoCadMenu.MenuManager.MenuFile);
                         }
                         catch { }
-                        bool ret = AutoCadMenu.ScriptRibbon.ApplyPanelSource(true);
+                        AutoCadMenu.ScriptRibbon.ApplyPanelSource(true);
                     }
                 }
                 catch (System.Exception)
@@ -193,7 +191,7 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
 
                 if (!AutoCadMenu.ScriptRibbon.IsPanelAdded)
                 {
-                    bool ret = AutoCadMenu.ScriptRibbon.ApplyPanelSource(false); 
+                    AutoCadMenu.ScriptRibbon.ApplyPanelSource(false); 
                 }
                 
                 
@@ -228,9 +226,7 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins
         /// </summary>
         private void AutoUpdateAvailHandler(object sender, BrasaTro.TalsaVio.Controls.ScriptEditor.Events.AutoUpdateEventArgs e)
         {
-            string s = default;
-
-            s = AutoCadMenu.StringTable2.GetString(792);
+            string s = AutoCadMenu.StringTable2.GetString(792);
             ShowInfoCenterBalloon(AutoCadMenu.StringTable2.GetString(807), string.Format(s, Brasatro.Talsavio.Licensing.AutoCAD.melraTo.InitializeLicense.HostAssembly.GetName(), AutoCadMenu.StringTable2.GetString(864)), new System.Uri(AutoCadMenu.StringTable2.GetString(897)));
 
             // Unsubscribing here means a later notification shows no second balloon. A new

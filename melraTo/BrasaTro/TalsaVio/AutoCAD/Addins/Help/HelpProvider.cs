@@ -16,7 +16,7 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins.Help
         /// </summary>
         static HelpProvider()
         {
-            // This ckecks to see if any control with the Help topic 
+            // This checks to see if any control with the Help topic 
             // command also has the HelpTopic attached property set
             // If it does, then this method is called
             CommandManager.RegisterClassCommandBinding(

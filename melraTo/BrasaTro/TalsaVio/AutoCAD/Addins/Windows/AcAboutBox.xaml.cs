@@ -90,7 +90,7 @@ namespace BrasaTro.TalsaVio.AutoCAD.Addins.Windows
             catch (Exception ex)
             {
                 // Errors are shown to the user instead of propagating out of the click handler.
-                DialogResult res = System.Windows.Forms.MessageBox.Show(ex.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
         }
 
