@@ -112,7 +112,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
         public Boolean HasCommands
         {
             // Reports false without a licence even when the command list has items.
-            get { return scriptCommandListBox1.HasItems ? Files.IsLicenced : false; }
+            get { return scriptCommandListBox.HasItems ? Files.IsLicenced : false; }
         }
 
         public Boolean HasFiles
@@ -125,7 +125,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
         {
             // True only when there are drawings to process and commands, and only while licensed.
             // PreviewEnabled tests the same two lists without the licence.
-            get { return lvwProcessFiles.HasItems && scriptCommandListBox1.HasItems ? Files.IsLicenced : false; }
+            get { return lvwProcessFiles.HasItems && scriptCommandListBox.HasItems ? Files.IsLicenced : false; }
         }
 
 
@@ -139,7 +139,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             {
                 if (_FileSystemList == null)
                     _FileSystemList = Settings.Default.FileCollection;
-                return (ObservableCollection<FileObject>)_FileSystemList.FileList;
+                return _FileSystemList.FileList;
             }
         }
 
@@ -150,7 +150,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
              {
                  if (_FileSystemList == null)
                      _FileSystemList = Settings.Default.FileCollection;
-                 return (ObservableCollection<FileObject>)_FileSystemList.Selectedfiles;
+                 return _FileSystemList.Selectedfiles;
              }
         }
 
@@ -201,7 +201,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
 
         public Boolean PreviewEnabled
         {
-            get { return lvwProcessFiles.HasItems ? scriptCommandListBox1.HasItems : false; }
+            get { return lvwProcessFiles.HasItems ? scriptCommandListBox.HasItems : false; }
         }
 
         public Boolean ClearFilesEnabled
@@ -219,7 +219,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
         public String Header
         {
             // Empty before InitializeComponent has created the list box.
-            get { return scriptCommandListBox1 == null ? "" : scriptCommandListBox1.Header; }
+            get { return scriptCommandListBox == null ? "" : scriptCommandListBox.Header; }
         }
 
         public StringCollection Drawings
@@ -276,7 +276,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             this.RefreshFiles();
         }
 
-        private void scriptCommandListBox1_OnCommandTypeSelectionChanged(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnCommandTypeSelectionChanged(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             this.tbOperations.Text = this.Header;
         }
@@ -476,7 +476,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
         void _ScriptCollection_OnScriptObjectAdded(object sender, ScriptCollectionEventArgs e)
         {
             if (Operations == null)
-                Operations = scriptCommandListBox1.Commands;
+                Operations = scriptCommandListBox.Commands;
             try
             {
                 // Drawings are matched by file name. A known one is only marked selected, and any
@@ -691,17 +691,17 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
 
         public ScriptCommands Operations
         {
-            get { return scriptCommandListBox1.Commands; }
-            set { scriptCommandListBox1.Commands = value; }
+            get { return scriptCommandListBox.Commands; }
+            set { scriptCommandListBox.Commands = value; }
         }
 
         #endregion
 
         public void RefreshOperations()
         {
-            this.scriptCommandListBox1.RefreshOperations();
-            this.scriptCommandListBox1.SaveOnClose = this.ScriptCollection.SaveOnClose;
-            this.scriptCommandListBox1.ExitOnFinish = this.ScriptCollection.ExitOnFinish;
+            this.scriptCommandListBox.RefreshOperations();
+            this.scriptCommandListBox.SaveOnClose = this.ScriptCollection.SaveOnClose;
+            this.scriptCommandListBox.ExitOnFinish = this.ScriptCollection.ExitOnFinish;
 
             this.tabProcessing.IsEnabled = true;
             if (this.OnACADScriptFileLoaded != null)
@@ -854,7 +854,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
         public void RefreshPreview()
         {
             this.ScriptCollection.FileList = this._FileSystemList.Selectedfiles;
-            this.ScriptCollection.Commands = this.scriptCommandListBox1.Commands;
+            this.ScriptCollection.Commands = this.scriptCommandListBox.Commands;
             this.tbPreview.Text = this.ScriptCollection.Script;
             // Changing this raises tabPreview_IsEnabledChanged.
             this.tabPreview.IsEnabled = PreviewEnabled;
@@ -1151,7 +1151,6 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
 
         void acbAddress_TextChanged(object sender, RoutedEventArgs e)
         {
-            bool pls = this.acbAddress.IsFocused;
         }
 
         void acbAddress_KeyUp(object sender, KeyEventArgs e)
@@ -1176,7 +1175,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
                     // "C:\A" and "c:\a" are kept as two entries.
                     if (AutoComplete.Default.FolderAutoCompete.IndexOf(this.acbAddress.Text) < 0)
                     {
-                        int iResult = AutoComplete.Default.FolderAutoCompete.Add(this.acbAddress.Text);
+                        AutoComplete.Default.FolderAutoCompete.Add(this.acbAddress.Text);
                         AutoComplete.Default.Save();
                     }
                     break;
@@ -1191,7 +1190,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             FSC.FolderSelectDialog ofd = new FSC.FolderSelectDialog();
             ofd.Title = "Select Folder";
             ofd.InitialDirectory = this.acbAddress.Text;
-            if ((Boolean)ofd.ShowDialog())
+            if (ofd.ShowDialog())
             {
                 this.acbAddress.Text = ofd.Directory;
                 this.FillFiles();
@@ -1441,7 +1440,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             // property.
             if (IsClosing)
             {
-                scriptCommandListBox1.IsClosing = true;
+                scriptCommandListBox.IsClosing = true;
                 Settings.Default.ScriptCollection = this.ScriptCollection;
                 Settings.Default.Commands = Operations;
                 SavePreviousFiles();
@@ -1495,32 +1494,32 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             catch { }
         }
 
-        private void scriptCommandListBox1_OnExitOnFinishChecked(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnExitOnFinishChecked(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             ScriptCollection.ExitOnFinish = true;
             this.RefreshPreview();
 
         }
 
-        private void scriptCommandListBox1_OnExitOnFinishUnchecked(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnExitOnFinishUnchecked(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             ScriptCollection.ExitOnFinish = false;
             this.RefreshPreview();
         }
 
-        private void scriptCommandListBox1_OnSaveOnCloseChecked(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnSaveOnCloseChecked(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             ScriptCollection.SaveOnClose = true;
             this.RefreshPreview();
         }
 
-        private void scriptCommandListBox1_OnSaveOnCloseUnchecked(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnSaveOnCloseUnchecked(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             ScriptCollection.SaveOnClose = false;
             this.RefreshPreview();
         }
 
-        private void scriptCommandListBox1_OnCommandAdded(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnCommandAdded(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             // While a script is loading, its commands arrive one by one. They are skipped here so
             // that Operations is not replaced and save-state events are not raised once per
@@ -1545,7 +1544,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             }
         }
 
-        private void scriptCommandListBox1_OnCommandEdited(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnCommandEdited(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             ScriptCommands cc = (ScriptCommands)sender;
             if (this.OnSaveStateChanged != null)
@@ -1559,7 +1558,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             this.RefreshPreview();
         }
 
-        private void scriptCommandListBox1_OnCommandPositionChanged(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnCommandPositionChanged(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             ScriptCommands cc = (ScriptCommands)sender;
             if (this.OnSaveStateChanged != null)
@@ -1573,7 +1572,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             this.RefreshPreview();
         }
 
-        private void scriptCommandListBox1_OnCommandRemoved(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnCommandRemoved(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             ScriptCommands cc = (ScriptCommands)sender;
             if (this.OnSaveStateChanged != null)
@@ -1587,7 +1586,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             this.RefreshPreview();
         }
 
-        private void scriptCommandListBox1_OnCommandsRemoved(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnCommandsRemoved(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             ScriptCommands cc = (ScriptCommands)sender;
             if (this.OnSaveStateChanged != null)
@@ -1601,7 +1600,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             this.RefreshPreview();
         }
 
-        private void scriptCommandListBox1_OnCommandAutoCompleteRemoved(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnCommandAutoCompleteRemoved(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             // Here the sender is the list box's remaining command suggestions, which are persisted
             // as they are.
@@ -1610,7 +1609,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             AutoComplete.Default.Save();
         }
 
-        private void scriptCommandListBox1_OnControlUnloaded(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnControlUnloaded(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             // Saves through the same path as this control's own Unloaded, so it still needs
             // IsClosing.
@@ -1680,7 +1679,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             }
 
 
-            Operations = scriptCommandListBox1.Commands;
+            Operations = scriptCommandListBox.Commands;
 
             ScriptCollection.OnScriptObjectAdded +=
                 new ScriptCollectionEventHandler(_ScriptCollection_OnScriptObjectAdded);
@@ -1707,24 +1706,24 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             Operations.OnCommandsLoaded +=
                 new ScriptOperationEventHandler(_Operations_OnOperationsLoaded);
 
-            scriptCommandListBox1.CommandAutoComplete = AutoComplete.Default.CommandAutoComplete;
+            scriptCommandListBox.CommandAutoComplete = AutoComplete.Default.CommandAutoComplete;
 
-            scriptCommandListBox1.OnCommandTypeSelectionChanged +=
-                new ScriptCommandsListBoxRoutedEventHandler(scriptCommandListBox1_OnCommandTypeSelectionChanged);
-            scriptCommandListBox1.OnSaveOnCloseChecked += scriptCommandListBox1_OnSaveOnCloseChecked;
-            scriptCommandListBox1.OnSaveOnCloseUnchecked += scriptCommandListBox1_OnSaveOnCloseUnchecked;
-            scriptCommandListBox1.OnExitOnFinishChecked += scriptCommandListBox1_OnExitOnFinishChecked;
-            scriptCommandListBox1.OnExitOnFinishUnchecked += scriptCommandListBox1_OnExitOnFinishUnchecked;
-            scriptCommandListBox1.OnCommandAdded += scriptCommandListBox1_OnCommandAdded;
-            scriptCommandListBox1.OnCommandEdited += scriptCommandListBox1_OnCommandEdited;
-            scriptCommandListBox1.OnCommandRemoved += scriptCommandListBox1_OnCommandRemoved;
-            scriptCommandListBox1.OnCommandsCleared += scriptCommandListBox1_OnCommandsCleared;
-            scriptCommandListBox1.OnCommandAutoCompleteRemoved += scriptCommandListBox1_OnCommandAutoCompleteRemoved;
-            scriptCommandListBox1.OnControlUnloaded += scriptCommandListBox1_OnControlUnloaded;
+            scriptCommandListBox.OnCommandTypeSelectionChanged +=
+                new ScriptCommandsListBoxRoutedEventHandler(scriptCommandListBox_OnCommandTypeSelectionChanged);
+            scriptCommandListBox.OnSaveOnCloseChecked += scriptCommandListBox_OnSaveOnCloseChecked;
+            scriptCommandListBox.OnSaveOnCloseUnchecked += scriptCommandListBox_OnSaveOnCloseUnchecked;
+            scriptCommandListBox.OnExitOnFinishChecked += scriptCommandListBox_OnExitOnFinishChecked;
+            scriptCommandListBox.OnExitOnFinishUnchecked += scriptCommandListBox_OnExitOnFinishUnchecked;
+            scriptCommandListBox.OnCommandAdded += scriptCommandListBox_OnCommandAdded;
+            scriptCommandListBox.OnCommandEdited += scriptCommandListBox_OnCommandEdited;
+            scriptCommandListBox.OnCommandRemoved += scriptCommandListBox_OnCommandRemoved;
+            scriptCommandListBox.OnCommandsCleared += scriptCommandListBox_OnCommandsCleared;
+            scriptCommandListBox.OnCommandAutoCompleteRemoved += scriptCommandListBox_OnCommandAutoCompleteRemoved;
+            scriptCommandListBox.OnControlUnloaded += scriptCommandListBox_OnControlUnloaded;
 
             // The script's save-current-drawing option starts from the list box's SaveOnClose
             // state.
-            ScriptCollection.SaveCurrentDrawing = scriptCommandListBox1.SaveOnClose;
+            ScriptCollection.SaveCurrentDrawing = scriptCommandListBox.SaveOnClose;
 
             this.tabProcessing.IsEnabled = true;
             this.RefreshPreview();
@@ -1795,7 +1794,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             catch { }
         }
 
-        private void scriptCommandListBox1_OnCommandsCleared(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
+        private void scriptCommandListBox_OnCommandsCleared(object sender, ScriptCommandListBoxRoutedEventHandlerArgs e)
         {
             ScriptCommands cc = (ScriptCommands)sender;
             if (this.OnSaveStateChanged != null)
@@ -1826,7 +1825,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
                 }
                 if (Settings.Default.FileList.IndexOf(fo.FileName) < 0)
                 {
-                    int iResult = Settings.Default.FileList.Add(fo.FileName);
+                    Settings.Default.FileList.Add(fo.FileName);
                 }
             }
             if (Settings.Default.SelectedFileList != null)

@@ -149,7 +149,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
 		
 		public FileObject this[int Index]
 		{
-			get {return (FileObject)List[(Int32)Index];}
+			get {return (FileObject)List[Index];}
 			// Assignments are ignored.
 			set {}
 		}
@@ -320,7 +320,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
 						xFileObject = new FileObject(sItem);
 						xFileObject.IsSelected = false;
 						if (IndexOf(xFileObject.FileName) < 0)
-						{int xResult = List.Add(xFileObject);}
+						{List.Add(xFileObject);}
 					}
 				}
 			}

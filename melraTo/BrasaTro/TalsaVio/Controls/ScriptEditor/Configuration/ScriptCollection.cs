@@ -625,9 +625,9 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
                 foreach (string fl in scDrawings)
                 {
                     // The names passed to listeners have the open-command text removed, and the
-                    // DF_TRIM and backslash texts replaced with EMPTY_SPACE.
-                    string sd = fl.Replace(Constants.COMMAND_OPEN, "").Replace(Constants.DF_TRIM, Constants.EMPTY_SPACE).Replace(Constants.BACKSLASH, Constants.EMPTY_SPACE);
-                    int idx = eEvt.FileNames.Add(sd);
+                    // DF_TRIM and quote texts replaced with EMPTY_SPACE.
+                    string sd = fl.Replace(Constants.COMMAND_OPEN, "").Replace(Constants.DF_TRIM, Constants.EMPTY_SPACE).Replace(Constants.QUOTE, Constants.EMPTY_SPACE);
+                    eEvt.FileNames.Add(sd);
                 }
 
                 OnScriptFilesLoaded(this, eEvt);

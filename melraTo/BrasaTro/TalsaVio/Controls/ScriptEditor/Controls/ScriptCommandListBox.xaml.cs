@@ -213,7 +213,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls {
             _commandView.DataSource = ((System.Collections.Specialized.StringCollection)(e.DataObject));
             _commandView.Top = this.acbOperation.ActualHeight;
             _commandView.Width = this.acbOperation.ActualWidth;
-            bool? _bResult = _commandView.ShowDialog();
+            _commandView.ShowDialog();
         }
         
         private void btnMoveTop_Click(object sender, System.Windows.RoutedEventArgs e) {
@@ -1359,16 +1359,16 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls {
                 itm = this._lvwActiveCommands.Items.IndexOf(this._lvwActiveCommands.SelectedItem);
                 switch (_ItemMoveType) {
                     case ItemMoveType.MoveToTop:
-                        this.Commands.MoveToTop(_command, ((int)(itm)));
+                        this.Commands.MoveToTop(_command, itm);
                         break;
                     case ItemMoveType.MoveUp:
-                        this.Commands.MoveUp(_command, ((int)(itm)));
+                        this.Commands.MoveUp(_command, itm);
                         break;
                     case ItemMoveType.MoveDown:
-                        this.Commands.MoveDown(_command, ((int)(itm)));
+                        this.Commands.MoveDown(_command, itm);
                         break;
                     case ItemMoveType.MoveToBottom:
-                        this.Commands.MoveToBottom(_command, ((int)(itm)));
+                        this.Commands.MoveToBottom(_command, itm);
                         break;
                 }
                 this.RefreshOperations();
@@ -1436,7 +1436,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls {
             // The history keeps each text once and is saved right away. The script commands, by
             // contrast, are only written back to settings in RefreshOperations.
             if ((AutoComplete.Default.CommandAutoComplete.IndexOf(this.acbOperation.Text) < 0)) {
-                int iIndex1 = AutoComplete.Default.CommandAutoComplete.Add(this.acbOperation.Text);
+                AutoComplete.Default.CommandAutoComplete.Add(this.acbOperation.Text);
                 AutoComplete.Default.Save();
             }
             this.RefreshOperations();
@@ -1463,7 +1463,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls {
             // here.
             AutoComplete.Default.CommandAutoComplete.Remove(this._scActiveCommand.Command);
             if ((AutoComplete.Default.CommandAutoComplete.IndexOf(this.acbOperation.Text) < 0)) {
-                int itmIndex = AutoComplete.Default.CommandAutoComplete.Add(this.acbOperation.Text);
+                AutoComplete.Default.CommandAutoComplete.Add(this.acbOperation.Text);
                 AutoComplete.Default.Save();
             }
             // An empty existing command stops here, after the history has already changed.

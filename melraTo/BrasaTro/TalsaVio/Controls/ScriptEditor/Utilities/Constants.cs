@@ -36,8 +36,8 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Utilities
         /// <summary>Taken out of a drawing line, in this order, to leave the drawing's path.</summary>
         internal const string COMMAND_OPEN = "._OPEN ";
         internal const string DF_TRIM = "_N ";
-        /// <summary>The quote around a path, written \" in C#.</summary>
-        internal const string BACKSLASH = "\"";
+        /// <summary>The quote around a path.</summary>
+        internal const string QUOTE = "\"";
         internal const string EMPTY_SPACE = "";
 
         /// <summary>
