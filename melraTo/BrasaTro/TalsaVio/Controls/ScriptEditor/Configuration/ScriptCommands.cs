@@ -367,7 +367,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
         /// </summary>
         public void MoveToTop(ScriptCommand SelectedOperation, Int32 iItemIndex)
         {
-            ItemMoveType _ItemMoveType=0;
+            ItemMoveType _ItemMoveType=ItemMoveType.None;
             ObservableCollection<ScriptCommand> _ObserversCollection;
             Boolean _bTop=true;
             CommandType _CommandType;
@@ -493,7 +493,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
         /// </summary>
         public void MoveUp(ScriptCommand SelectedOperation, Int32 iItemIndex)
         {
-            ItemMoveType _ItemMoveType=0;
+            ItemMoveType _ItemMoveType=ItemMoveType.None;
             ObservableCollection<ScriptCommand> _ObserversCollection;
             ScriptCommand _ScriptCommand;
 
@@ -600,7 +600,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
         /// </summary>
         public void MoveDown(ScriptCommand SelectedOperation, Int32 iItemIndex)
         {
-            ItemMoveType _ItemMoveType=0;
+            ItemMoveType _ItemMoveType=ItemMoveType.None;
 
             Int32 _iCounter=0;
             ObservableCollection<ScriptCommand> _ObserversCollection;
@@ -728,7 +728,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
         /// </summary>
         public void MoveToBottom(ScriptCommand SelectedOperation, Int32 iItemIndex)
         {
-            ItemMoveType _ItemMoveType=0;
+            ItemMoveType _ItemMoveType=ItemMoveType.None;
             
             Int32 _iCounter=0;
             ObservableCollection<ScriptCommand> _ObserversCollection;

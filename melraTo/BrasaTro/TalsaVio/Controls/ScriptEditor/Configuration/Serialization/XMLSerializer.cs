@@ -88,8 +88,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.Serialization
 
                 // RootName is always returned empty from this overload.
                 RootName = "";
-                object b = x.Deserialize(CreateXmlReader(temp));
-                return b;
+                return x.Deserialize(CreateXmlReader(temp));
             }
             finally { temp.Close(); }
         }
@@ -108,8 +107,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration.Serialization
             Stream temp = File.OpenRead(sFileName);
             try
             {
-                object b = new SharpSerializer(true).Deserialize(temp);
-                return b;
+                return new SharpSerializer(true).Deserialize(temp);
             }
             finally { temp.Close(); }
         }
