@@ -1099,7 +1099,6 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
             try
             {
                 string filter = this.acbAddress.Text;
-                BindingGroup objbg = new BindingGroup();
                 List<string> itemsSource = new List<string>();
 
                 // A single character is treated as a drive letter, so "D" becomes "D:\". Text
@@ -1839,7 +1838,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor
                 }
                 if (Settings.Default.SelectedFileList.IndexOf(fo.FileName) < 0)
                 {
-                    int iResult = Settings.Default.SelectedFileList.Add(fo.FileName);
+                    Settings.Default.SelectedFileList.Add(fo.FileName);
                 }
 
             }

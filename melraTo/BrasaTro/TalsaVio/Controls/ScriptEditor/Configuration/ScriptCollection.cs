@@ -414,7 +414,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Configuration
                     // collection.
                     foreach (var fl in FileList)
                     {
-                        int idx = saDrawingCommands.Add(fl.FileName);
+                        saDrawingCommands.Add(fl.FileName);
                     }
                 }
                 catch

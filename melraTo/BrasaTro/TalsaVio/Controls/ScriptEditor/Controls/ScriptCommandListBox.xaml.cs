@@ -863,7 +863,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls {
                     if ((this._scActiveCommand.LispCommands.Count > 1)) {
                         this._separator = new System.Windows.Controls.Separator();
                         this._separator.Name = "LispCommands";
-                        int Index1 = this._lvwActiveCommands.ContextMenu.Items.Add(new System.Windows.Controls.Separator());
+                        this._lvwActiveCommands.ContextMenu.Items.Add(new System.Windows.Controls.Separator());
                         foreach (string _LispCommand in this._scActiveCommand.LispCommands) {
                             _lispCommand = new System.Windows.Controls.MenuItem();
                             _lispCommand.Name = ("mni" + _LispCommand.Replace("C:", "").Replace(@"\", "").Replace(".lsp", "_"));
@@ -872,7 +872,7 @@ namespace BrasaTro.TalsaVio.Controls.ScriptEditor.Controls {
                             this.mniLispCommands.Items.Add(_lispCommand);
                         }
                         this.mniLispCommands.Header = "Function";
-                        int Index0 = this._lvwActiveCommands.ContextMenu.Items.Add(this.mniLispCommands);
+                        this._lvwActiveCommands.ContextMenu.Items.Add(this.mniLispCommands);
                     }
                 }
             }
